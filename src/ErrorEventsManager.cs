@@ -1,0 +1,33 @@
+using UnityEngine;
+
+public class ErrorEventsManager : MonoBehaviour
+{
+	private static ErrorEventsManager _instance = null;
+	public delegate void GameExceptionAction(string title, string message, string stacktrace);
+	public static event GameExceptionAction OnGameExceptionAction;
+
+	// Use this for initialization
+	void Awake () 
+	{
+		DontDestroyOnLoad (gameObject);	
+	}
+
+	public static ErrorEventsManager GetInstance()
+	{
+		if(_instance == null)
+		{
+			GameObject s = GameObject.Find("ErrorEventsManager");
+			if(s != null)
+			{
+				_instance = s.GetComponent<ErrorEventsManager> ();
+			}
+		}
+	return _instance;
+	}
+
+	public void GameException(string title, string message, string stacktrace)
+	{
+		if (OnGameExceptionAction != null)
+			OnGameExceptionAction(title, message, stacktrace);
+	}
+}

@@ -1,0 +1,5 @@
+using UnityEngine;
+
+public class FarmAnimalsList : ScriptableObject {
+    public FarmAnimal[] animals;
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class FarmTool : FarmVehicle
+{
+   public int range;
+   public int powerNeeded=100;
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class GameMusic : MonoBehaviour
+{
+    private AudioSource audioSource;
+    void Awake()
+    {
+        audioSource = GetComponent<AudioSource>();
+        audioSource.Play();
+    }
+}

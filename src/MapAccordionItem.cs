@@ -1,0 +1,38 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class MapAccordionItem : MonoBehaviour
+{
+    public GameObject header;
+    public Text text;
+    public Text headerText;
+    public GameObject mapPoint;
+    public bool isActive;
+    public FarmBuilding building;
+    public Image icon;
+    
+    private void OnEnable()
+    {
+        GetComponent<Button>().onClick.RemoveAllListeners();
+        GetComponent<Button>().onClick.AddListener(() =>
+        {
+            ItemClicked();
+        });
+    }
+
+    public void ItemClicked()
+    {
+        GameObject obj = GameObject.Find("MapAccordion");
+        if(obj != null && obj.GetComponent<MapAccordion>() != null)
+        {
+            obj.GetComponent<MapAccordion>().ShowItem(this);
+        }
+    }
+
+    public void Show()
+    {
+        headerText.GetComponent<TextLocalization>().refreshString = () => Language.GetMD5(building.buildingName.ToUpper());
+        text.GetComponent<TextLocalization>().refreshString = () => Language.GetMD5(building.buildingDescription.ToUpper());
+        icon.sprite = building.buildingIcon;
+    }
+}

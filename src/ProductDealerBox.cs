@@ -1,0 +1,581 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using UnityEngine;
+using UnityEngine.UI;
+
+public class ProductDealerBox : MonoBehaviour
+{
+	public enum BoxType
+	{
+		STORE,
+		FARM
+	}
+
+	public BoxType boxType;
+	public FarmProduct product;
+	public GameObject buyButton;
+	public GameObject sellButton;
+	public GameObject loadButton;
+	public GameObject unloadButton;
+	public GameObject instockObject;
+	public Text instockText;
+	public Text productName;
+	public Image productIcon;
+	public Text buyPrice;
+	public Text sellPrice;
+	public Slider slider;
+	public Text tooltip;
+	public GameObject overlay;
+	[HideInInspector]
+	public BuildingProduct buildingProduct;
+	[HideInInspector]
+	public FarmBuilding building;
+	private CargoProduct tmpProduct;
+	private float buyNum;
+
+	private void Awake()
+	{
+		buyButton.GetComponent<Button>().onClick.RemoveAllListeners();
+		buyButton.GetComponent<Button>().onClick.AddListener(delegate
+		{
+			BuyProduct();
+		});
+		sellButton.GetComponent<Button>().onClick.RemoveAllListeners();
+		sellButton.GetComponent<Button>().onClick.AddListener(delegate
+		{
+			SellProduct();
+		});
+		if (loadButton)
+		{
+			loadButton.GetComponent<Button>().onClick.RemoveAllListeners();
+			loadButton.GetComponent<Button>().onClick.AddListener(delegate
+			{
+				LoadProduct();
+			});
+		}
+		if (unloadButton)
+		{
+			unloadButton.GetComponent<Button>().onClick.RemoveAllListeners();
+			unloadButton.GetComponent<Button>().onClick.AddListener(delegate
+			{
+				UnloadProduct();
+			});
+		}
+	}
+
+	private void OnEnable()
+	{
+		slider.onValueChanged.RemoveAllListeners();
+		slider.onValueChanged.AddListener(delegate(float v)
+		{
+			UpdateSlider(v);
+		});
+		Refresh();
+		if (boxType == BoxType.FARM)
+		{
+			EventsManager.OnVehicleCapacityChange += UpdateFarmSliderRange;
+		}
+		else
+		{
+			EventsManager.OnVehicleCapacityChange += UpdateSliderRange;
+			UpdateSliderRange(null);
+		}
+	}
+
+	private void OnDisable()
+	{
+		if (boxType == BoxType.FARM)
+		{
+			EventsManager.OnVehicleCapacityChange -= UpdateFarmSliderRange;
+		}
+		else
+		{
+			EventsManager.OnVehicleCapacityChange -= UpdateSliderRange;
+		}
+	}
+
+	public void Refresh()
+	{
+		productName.GetComponent<TextLocalization>().refreshString = () => Language.GetMD5(product.productName.ToUpper());
+		productIcon.sprite = SpritesAtlas.GetInstance().GetSprite(product.iconAtlasName, product.iconName);
+		if (boxType == BoxType.FARM)
+		{
+			instockObject.SetActive(true);
+			buyButton.SetActive(false);
+			sellButton.SetActive(false);
+			if (Player.GetInstance().GetActiveVehicle() != null)
+			{
+				if (Player.GetInstance().GetActiveVehicle().CanPickup(product))
+				{
+					unloadButton.SetActive(true);
+					loadButton.SetActive(true);
+				}
+				else
+				{
+					unloadButton.SetActive(false);
+					loadButton.SetActive(false);
+				}
+			}
+			else
+			{
+				unloadButton.SetActive(false);
+				loadButton.SetActive(false);
+			}
+			UpdateFarmSliderRange(Player.GetInstance().GetActiveVehicle());
+		}
+		else
+		{
+			instockObject.SetActive(false);
+			UpdateSliderRange(Player.GetInstance().GetActiveVehicle());
+			if (Player.GetInstance().GetActiveVehicle() != null)
+			{
+				if (Player.GetInstance().GetActiveVehicle().CanPickup(product))
+				{
+					buyButton.SetActive(true);
+					sellButton.SetActive(true);
+				}
+				else
+				{
+					buyButton.SetActive(false);
+					sellButton.SetActive(false);
+				}
+				if ((bool)unloadButton && (bool)loadButton)
+				{
+					unloadButton.SetActive(false);
+					loadButton.SetActive(false);
+				}
+			}
+			else
+			{
+				unloadButton.SetActive(false);
+				loadButton.SetActive(false);
+				buyButton.SetActive(false);
+				sellButton.SetActive(false);
+			}
+		}
+	}
+
+	private void UpdateFarmSliderRange(FarmEquipment equipment)
+	{
+		if (Player.GetInstance().GetActiveVehicle() != null && equipment != Player.GetInstance().GetActiveVehicle())
+		{
+			return;
+		}
+		tmpProduct = default(CargoProduct);
+		tmpProduct.isNull = true;
+		slider.minValue = 0f;
+		if (buildingProduct != null)
+		{
+			instockText.text = buildingProduct.amount.ToString();
+			if (buildingProduct.amount > 0)
+			{
+				loadButton.SetActive(true);
+			}
+			else
+			{
+				loadButton.SetActive(false);
+			}
+		}
+		if (Player.GetInstance().GetActiveVehicle() != null)
+		{
+			if (overlay != null)
+			{
+				overlay.SetActive(false);
+			}
+			if (Player.GetInstance().GetActiveVehicle().HasCargo(product.path, true))
+			{
+				CargoProduct cargo = Player.GetInstance().GetActiveVehicle().GetCargo(product.path);
+				tmpProduct = cargo;
+				int num = 0;
+				if (Player.GetInstance().GetActiveVehicle().connectedChildren.Count > 0)
+				{
+					foreach (FieldTool connectedChild in Player.GetInstance().GetActiveVehicle().connectedChildren)
+					{
+						if (connectedChild.vehicleObject.productAmount > 0)
+						{
+							num = connectedChild.vehicleObject.productAmount;
+						}
+					}
+				}
+				if (num > 0)
+				{
+					slider.maxValue = num;
+				}
+				else
+				{
+					slider.maxValue = Mathf.FloorToInt((float)(Player.GetInstance().GetActiveVehicle().GetCurrentCapacity() / product.weight + cargo.amount));
+				}
+				slider.value = cargo.amount;
+				unloadButton.SetActive(true);
+			}
+			else
+			{
+				int num2 = 0;
+				if (Player.GetInstance().GetActiveVehicle().connectedChildren.Count > 0)
+				{
+					foreach (FieldTool connectedChild2 in Player.GetInstance().GetActiveVehicle().connectedChildren)
+					{
+						if (connectedChild2.vehicleObject.productAmount > 0)
+						{
+							num2 = connectedChild2.vehicleObject.productAmount;
+						}
+					}
+				}
+				if (num2 > 0)
+				{
+					slider.maxValue = num2;
+				}
+				else
+				{
+					slider.maxValue = Mathf.FloorToInt((float)(Player.GetInstance().GetActiveVehicle().GetCurrentCapacity() / product.weight));
+				}
+				slider.value = 0f;
+				unloadButton.SetActive(false);
+			}
+		}
+		else
+		{
+			if (overlay != null)
+			{
+				overlay.SetActive(true);
+			}
+			slider.maxValue = 0f;
+			slider.value = 0f;
+		}
+		UpdateSlider(slider.value);
+	}
+
+	private void UpdateSliderRange(FarmEquipment equipment)
+	{
+		if (Player.GetInstance().GetActiveVehicle() != null && equipment != Player.GetInstance().GetActiveVehicle())
+		{
+			return;
+		}
+		tmpProduct = default(CargoProduct);
+		tmpProduct.isNull = true;
+		slider.minValue = 0f;
+		if (Player.GetInstance().GetActiveVehicle() != null)
+		{
+			if (overlay != null)
+			{
+				overlay.SetActive(false);
+			}
+			if (Player.GetInstance().GetActiveVehicle().HasCargo(product.path, true))
+			{
+				CargoProduct cargo = Player.GetInstance().GetActiveVehicle().GetCargo(product.path);
+				tmpProduct = cargo;
+				int num = 0;
+				if (Player.GetInstance().GetActiveVehicle().connectedChildren.Count > 0)
+				{
+					foreach (FieldTool connectedChild in Player.GetInstance().GetActiveVehicle().connectedChildren)
+					{
+						if (connectedChild.vehicleObject.productAmount > 0)
+						{
+							num = connectedChild.vehicleObject.productAmount;
+						}
+					}
+				}
+				if (num > 0)
+				{
+					slider.maxValue = num;
+				}
+				else
+				{
+					slider.maxValue = Mathf.FloorToInt((float)(Player.GetInstance().GetActiveVehicle().GetCurrentCapacity() / product.weight + cargo.amount));
+				}
+				slider.value = cargo.amount;
+				int num2 = (int)slider.value - cargo.amount;
+				if (num2 < 0)
+				{
+					num2 = 0;
+				}
+				buyPrice.text = (num2 * product.coinPrice).ToString();
+				int num3 = (int)slider.value;
+				if (num3 > cargo.amount)
+				{
+					num3 = cargo.amount;
+				}
+				if (sellPrice != null)
+				{
+					sellPrice.text = (num3 * product.sellCoinPrice).ToString();
+				}
+				if (sellButton != null)
+				{
+					sellButton.SetActive(true);
+				}
+			}
+			else
+			{
+				slider.value = 0f;
+				int num4 = 0;
+				if (Player.GetInstance().GetActiveVehicle().connectedChildren.Count > 0)
+				{
+					foreach (FieldTool connectedChild2 in Player.GetInstance().GetActiveVehicle().connectedChildren)
+					{
+						if (connectedChild2.vehicleObject.productAmount > 0)
+						{
+							num4 = connectedChild2.vehicleObject.productAmount;
+						}
+					}
+				}
+				if (num4 > 0)
+				{
+					slider.maxValue = num4;
+				}
+				else
+				{
+					slider.maxValue = Mathf.FloorToInt((float)(Player.GetInstance().GetActiveVehicle().GetCurrentCapacity() / product.weight));
+				}
+				buyPrice.text = (slider.value * product.coinPrice).ToString();
+				if (sellButton != null)
+				{
+					sellButton.SetActive(false);
+				}
+			}
+		}
+		else
+		{
+			if (overlay != null)
+			{
+				overlay.SetActive(true);
+			}
+			slider.maxValue = 0f;
+			slider.value = 0f;
+			buyPrice.text = (slider.value * product.coinPrice).ToString();
+			sellPrice.text = (slider.value * product.sellCoinPrice).ToString();
+		}
+		UpdateSlider(slider.value);
+	}
+
+	private void UpdateSlider(float value)
+	{
+		tooltip.text = (Mathf.FloorToInt(value / (float)product.unit_pack) * product.unit_pack).ToString();
+		if (boxType == BoxType.STORE)
+		{
+			if (!tmpProduct.isNull)
+			{
+				int num = (int)slider.value - tmpProduct.amount;
+				if (num < 0)
+				{
+					num = 0;
+				}
+				int num2 = (int)slider.value;
+				if (num2 > tmpProduct.amount)
+				{
+					num2 = tmpProduct.amount;
+				}
+				int num3 = num * product.coinPrice / product.unit_pack;
+				int num4 = num2 * product.sellCoinPrice / product.unit_pack;
+				buyPrice.text = num3.ToString();
+				sellPrice.text = num4.ToString();
+			}
+			else
+			{
+				int num5 = Mathf.FloorToInt(slider.value * product.coinPrice / product.unit_pack);
+				int num6 = Mathf.FloorToInt(slider.value * product.sellCoinPrice / product.unit_pack);
+				buyPrice.text = num5.ToString();
+				sellPrice.text = num6.ToString();
+			}
+		}
+	}
+
+	private void LoadProduct()
+	{
+		if (Player.GetInstance().GetActiveVehicle() != null)
+		{
+			int num = (int)slider.value;
+			if ((float)(num * product.weight) > Player.GetInstance().GetActiveVehicle().GetCurrentCapacity())
+			{
+				num = Mathf.FloorToInt((float)(Player.GetInstance().GetActiveVehicle().GetCurrentCapacity() / product.weight));
+			}
+			if (num > buildingProduct.amount)
+			{
+				num = buildingProduct.amount;
+			}
+			int num2 = 0;
+			if (Player.GetInstance().GetActiveVehicle().connectedChildren.Count > 0)
+			{
+				foreach (FieldTool connectedChild in Player.GetInstance().GetActiveVehicle().connectedChildren)
+				{
+					if (connectedChild.vehicleObject.productAmount > 0)
+					{
+						num2 = connectedChild.vehicleObject.productAmount;
+					}
+				}
+			}
+			if (num2 > 0)
+			{
+				int num3 = 0;
+				List<CargoProduct> cargoAll = Player.GetInstance().GetActiveVehicle().GetCargoAll();
+				foreach (CargoProduct item in cargoAll)
+				{
+					num3 += item.amount;
+				}
+				if (num > num2 - num3)
+				{
+					num = num2 - num3;
+				}
+			}
+			buildingProduct.amount -= num;
+			EventsManager.GetInstance().BuildingCapacityChanged(building);
+			if (num > 0)
+			{
+				Player.GetInstance().GetActiveVehicle().AddCargo(product, num);
+			}
+		}
+		UpdateFarmSliderRange(Player.GetInstance().GetActiveVehicle());
+		try
+		{
+			VehiclesManager.GetInstance().Save(GameController.getInstance().currentSlot);
+		}
+		catch (IOException ex)
+		{
+			ErrorEventsManager.GetInstance().GameException("Vehicle manager IO save error", ex.Message + " in ProductDealerBox.LoadProduct", ex.StackTrace);
+		}
+		catch (Exception ex2)
+		{
+			ErrorEventsManager.GetInstance().GameException("Vehicle manager general save error", ex2.Message + " in ProductDealerBox.LoadProduct", ex2.StackTrace);
+		}
+	}
+
+	private void UnloadProduct()
+	{
+		if (Player.GetInstance().GetActiveVehicle() != null)
+		{
+			int num = (int)slider.value;
+			if (product.GetType().ToString() == "FarmAnimal")
+			{
+				if (num > ((CowShedBuilding)building).GetAvaiableCapacity((FarmAnimal)product))
+				{
+					num = ((CowShedBuilding)building).GetAvaiableCapacity((FarmAnimal)product);
+				}
+				if (num == 0)
+				{
+					BuildingPopup.GetInstance().ShowNoAnimalSpacePopup();
+				}
+			}
+			else if (num > Mathf.FloorToInt((float)(building.GetAvaiableCapacity() / product.weight)))
+			{
+				num = Mathf.FloorToInt((float)(building.GetAvaiableCapacity() / product.weight));
+			}
+			num = Player.GetInstance().GetActiveVehicle().RemoveCargo(product.path, num);
+			buildingProduct.amount += num;
+			EventsManager.GetInstance().BuildingCapacityChanged(building);
+		}
+		UpdateFarmSliderRange(Player.GetInstance().GetActiveVehicle());
+		try
+		{
+			VehiclesManager.GetInstance().Save(GameController.getInstance().currentSlot);
+		}
+		catch (IOException ex)
+		{
+			ErrorEventsManager.GetInstance().GameException("Vehicle manager IO save error", ex.Message + " in ProductDealerBox.UnloadProduct", ex.StackTrace);
+		}
+		catch (Exception ex2)
+		{
+			ErrorEventsManager.GetInstance().GameException("Vehicle manager general save error", ex2.Message + " in ProductDealerBox.UnloadProduct", ex2.StackTrace);
+		}
+	}
+
+	private void SellProduct()
+	{
+		if (Player.GetInstance().GetActiveVehicle() != null)
+		{
+			int num = (int)slider.value;
+			if (!tmpProduct.isNull && num > tmpProduct.amount)
+			{
+				num = tmpProduct.amount;
+			}
+			int coins = Player.GetInstance().GetActiveVehicle().RemoveCargo(product.path, num);
+			MGPaymentSystem.getInstance().addCoins(product.sellCoinPrice * coins / product.unit_pack);
+		}
+		UpdateSliderRange(Player.GetInstance().GetActiveVehicle());
+		try
+		{
+			VehiclesManager.GetInstance().Save(GameController.getInstance().currentSlot);
+		}
+		catch (IOException ex)
+		{
+			ErrorEventsManager.GetInstance().GameException("Vehicle manager IO save error", ex.Message + " in ProductDealerBox.SellProduct", ex.StackTrace);
+		}
+		catch (Exception ex2)
+		{
+			ErrorEventsManager.GetInstance().GameException("Vehicle manager general save error", ex2.Message + " in ProductDealerBox.SellProduct", ex2.StackTrace);
+		}
+	}
+
+	private void BuyProduct()
+	{
+		if (Player.GetInstance().GetActiveVehicle() != null)
+		{
+			int num = (int)slider.value;
+			if (!tmpProduct.isNull)
+			{
+				num -= tmpProduct.amount;
+				if (num < 0)
+				{
+					num = 0;
+				}
+			}
+			if ((float)(num * product.weight) > Player.GetInstance().GetActiveVehicle().GetCurrentCapacity())
+			{
+				num = Mathf.FloorToInt((float)(Player.GetInstance().GetActiveVehicle().GetCurrentCapacity() / product.weight));
+			}
+			int num2 = 0;
+			if (Player.GetInstance().GetActiveVehicle().connectedChildren.Count > 0)
+			{
+				foreach (FieldTool connectedChild in Player.GetInstance().GetActiveVehicle().connectedChildren)
+				{
+					if (connectedChild.vehicleObject.productAmount > 0)
+					{
+						num2 = connectedChild.vehicleObject.productAmount;
+					}
+				}
+			}
+			if (num2 > 0)
+			{
+				int num3 = 0;
+				List<CargoProduct> cargoAll = Player.GetInstance().GetActiveVehicle().GetCargoAll();
+				foreach (CargoProduct item in cargoAll)
+				{
+					num3 += item.amount;
+				}
+				if (num > num2 - num3)
+				{
+					num = num2 - num3;
+				}
+			}
+			buyNum = num;
+			if (buyNum > 0f)
+			{
+				MGPaymentSystem.getInstance().buyItem((Inapp)product, Mathf.FloorToInt((float)(num / product.unit_pack)), base.gameObject, -1, 1f);
+			}
+		}
+		UpdateSliderRange(Player.GetInstance().GetActiveVehicle());
+		try
+		{
+			VehiclesManager.GetInstance().Save(GameController.getInstance().currentSlot);
+		}
+		catch (IOException ex)
+		{
+			ErrorEventsManager.GetInstance().GameException("Vehicle manager IO save error", ex.Message + " in ProductDealerBox.BuyProduct", ex.StackTrace);
+		}
+		catch (Exception ex2)
+		{
+			ErrorEventsManager.GetInstance().GameException("Vehicle manager general save error", ex2.Message + " in ProductDealerBox.BuyProduct", ex2.StackTrace);
+		}
+	}
+
+	private void purchaseSuccessful()
+	{
+		if (Player.GetInstance().GetActiveVehicle() != null && buyNum > 0f)
+		{
+			Player.GetInstance().GetActiveVehicle().AddCargo(product, (int)buyNum);
+		}
+	}
+
+	private void purchaseFailed()
+	{
+	}
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class ToolTedderCollider : ToolCollider
+{
+	public bool isTriggered;
+}

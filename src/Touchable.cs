@@ -1,0 +1,18 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class Touchable : Graphic
+{
+	public override void SetMaterialDirty ()
+	{
+	}
+	
+	public override void SetVerticesDirty ()
+	{
+	}
+	
+	protected override void OnPopulateMesh (VertexHelper vh)
+	{
+		vh.Clear();
+	}
+}

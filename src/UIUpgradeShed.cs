@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class UIUpgradeShed : MonoBehaviour {
+	public void Hide() {
+		GetComponent<Animator>().SetBool("Open", false);
+	}
+}

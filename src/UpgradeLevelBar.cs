@@ -1,0 +1,8 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class UpgradeLevelBar : MonoBehaviour {
+	public GameObject active;
+	public GameObject inactive;
+	public Text text;
+}

@@ -1,0 +1,14 @@
+using UnityEngine;
+using FarmEquipment;
+
+public class VehicleCollider : MonoBehaviour
+{
+    void Start ()
+    {
+    
+    }
+    void Update ()
+    {
+    
+    }
+}

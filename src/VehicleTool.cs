@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class VehicleTool : MonoBehaviour
+{
+    void Start ()
+    {
+    
+    }
+
+    void Update ()
+    {
+
+    }
+}
