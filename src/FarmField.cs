@@ -7,6 +7,7 @@ public class FarmField : Inapp
 	int _cachedSlot = -1;
 	[System.NonSerialized]
 	bool _cacheValue;
+	bool isUnlocked;
 	public bool IsUnlocked
     {
         get

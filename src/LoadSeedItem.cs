@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.Networking;
 using UnityEngine.UI;
-using FenneTor.Database;
 
 public class LoadSeedItem : MonoBehaviour
 {

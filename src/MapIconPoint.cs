@@ -1,4 +1,3 @@
-using FenneTor.Database;
 using System.Collections;
 using UnityEngine;
 using UnityEngine.UI;

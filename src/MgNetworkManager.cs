@@ -195,7 +195,7 @@ public class MgNetworkManager : NetworkManager {
 				NetworkServer.SpawnObjects ();
 				foreach (FarmEquipment fe in VehiclesManager.GetInstance().allEquipment) {
 					fe.UpdateSaveData ();
-					fe.CallCmdSetSaveData ();
+					fe.CmdSetSaveData();
 				}
 			}
 
@@ -241,7 +241,7 @@ public class MgNetworkManager : NetworkManager {
 			foreach(FarmEquipment fe in VehiclesManager.GetInstance().allEquipment)
 			{
 				fe.UpdateSaveData();
-				fe.CallCmdSetSaveData();
+				fe.CmdSetSaveData();
 			}
 			SpawnPlayer (conn, playerControllerId);
 		}

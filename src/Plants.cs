@@ -15,7 +15,8 @@ public class Plants : MonoBehaviour
         RAPE,
         GRASS,
         BEETROOT,
-        POTATO
+        POTATO,
+        DIRT = NOTHING
     }
 
     public Renderer[] plantsRenderer;

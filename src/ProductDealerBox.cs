@@ -9,7 +9,8 @@ public class ProductDealerBox : MonoBehaviour
 	public enum BoxType
 	{
 		STORE,
-		FARM
+		FARM,
+		COIN_STORE = STORE
 	}
 
 	public BoxType boxType;

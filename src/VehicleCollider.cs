@@ -1,5 +1,5 @@
 using UnityEngine;
-using FarmEquipment;
+using static FarmEquipment;
 
 public class VehicleCollider : MonoBehaviour
 {

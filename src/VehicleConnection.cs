@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections;
-using FarmEquipment;
+using static FarmEquipment;
 
 public class VehicleConnection : MonoBehaviour
 {

@@ -1,7 +1,7 @@
 using System.IO;
 using UnityEngine;
 using System.Collections.Generic;
-using FarmEquipment;
+using static FarmEquipment;
 
 
     public class Vehicles

@@ -1,0 +1,5 @@
+// The newspaper page of a farm event (FarmEvent.newspaperText); nothing reads it.
+[System.Serializable]
+public class NewspaperText
+{
+}
