@@ -246,6 +246,10 @@ public static partial class World
 		GameObject col = Child(go, "Body");
 		col.tag = "Vehicle";
 		col.AddComponent<BoxCollider>().isTrigger = true;
+		GameObject box = Child(go, "Checkbox");
+		box.AddComponent<BoxCollider>().isTrigger = true;
+		box.AddComponent<Checkbox>();
+		v.checkboxes = go.AddComponent<Checkboxes>();
 		v.fuelContainer = fuelTank;
 		Resources.Register(asset.resourcesPath, go);
 		return go;

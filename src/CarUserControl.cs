@@ -32,6 +32,11 @@ public class CarUserControl : NetworkBehaviour {
 
 	void Update() {
 		Vehicle vehicle = GetComponent<Vehicle>();
+		if (mIsAiControlled && vehicle.aiControler != null) {
+			// The assistant's pedal shows on the controller, so the engine burns fuel while it drives.
+			GetComponent<EVP.VehicleController>().throttleInput = vehicle.aiControler.speed;
+			return;
+		}
 		if (!isCurrent || !hasAuthority || mIsAiControlled || vehicle == null || !vehicle.isActive) {
 			return;
 		}
@@ -63,6 +68,10 @@ public class CarUserControl : NetworkBehaviour {
 		if (vehicle.aiControler != null) {
 			vehicle.aiControler.enabled = on;
 		}
+		// The assistant moves the vehicle itself; its pedal is released when it starts or stops.
+		EVP.VehicleController controller = GetComponent<EVP.VehicleController>();
+		controller.enabled = !on;
+		controller.throttleInput = 0f;
 	}
 
 	public void StartAIControl(Field field) {

@@ -21,7 +21,7 @@ public class CowShedBuilding : FarmBuilding {
         return topUpgrade;
     }
 
-    public bool HasCapacity(FarmAnimal animal) {
+    public override bool HasCapacity(FarmAnimal animal) {
         var animalUpgrade = GetAnimalUpgrade();
         if (animalUpgrade != null) {
           foreach (CowShedBuildingUpgrade irBuildingUpgrade in upgrades) {

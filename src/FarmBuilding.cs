@@ -136,7 +136,7 @@ public class FarmBuilding : ScriptableObject {
         return null;
     }
 
-    public bool HasCapacity(FarmAnimal animal)
+    public virtual bool HasCapacity(FarmAnimal animal)
     {
         return false;
     }

@@ -319,7 +319,7 @@ public abstract class FarmEquipment : NetworkBehaviour {
 		SyncListCargoProduct newCargo = GetCargo();
 		CargoProduct[] tempArray = new CargoProduct[newCargo.Count];
 		newCargo.CopyTo(tempArray, 0);
-		List<CargoProduct> retVal = new List<CargoProduct>();
+		List<CargoProduct> retVal = new List<CargoProduct>(tempArray);
 		foreach (FarmEquipment chil in connectedChildren) {
 			SyncListCargoProduct chilCargo = chil.GetCargo();
 			foreach (CargoProduct cp in chilCargo) {

@@ -47,6 +47,38 @@ public class GameController : MonoBehaviour {
 		gameSlots = new GameSlots();
 	}
 
+	void OnEnable() {
+		EventsManager.OnPlayerLoaded += PlayerLoaded;
+		EventsManager.OnDayStart += NewDay;
+	}
+
+	void OnDisable() {
+		EventsManager.OnPlayerLoaded -= PlayerLoaded;
+		EventsManager.OnDayStart -= NewDay;
+	}
+
+	// Each morning of a game (and its start) brings the day's event and market prices.
+	void NewDay() {
+		if (isGameActive) {
+			currentEvent = events[Random.Range(0, events.Length)];
+			economy.SetNewPrices();
+		}
+	}
+
+	// A game joined as a client (ConnectToSlot) starts when its player is in; the farm's state is the host's.
+	void PlayerLoaded(Player player) {
+		if (NetworkServer.active || isGameActive) {
+			return;
+		}
+		if (menuCanvas == null) {
+			menuCanvas = GameObject.Find("MenuCanvas");
+		}
+		isGameActive = true;
+		if (OnGameStarted != null) {
+			OnGameStarted();
+		}
+	}
+
 	public SaveData GetDefault() {
 		return GetComponent<SaveData>();
 	}
@@ -77,9 +109,8 @@ public class GameController : MonoBehaviour {
 		if (delayedBuy != null) {
 			delayedBuy.Load();
 		}
-		currentEvent = events[Random.Range(0, events.Length)];
-		economy.SetNewPrices();
 		isGameActive = true;
+		NewDay();
 		if (OnGameStarted != null) {
 			OnGameStarted();
 		}

@@ -8,17 +8,17 @@ using UnityEngine;
 // English form (GetMD5); a text the language does not have stays as it is. English is the source.
 public static class Language
 {
-	static readonly string[] source = { "WHEAT", "CORN", "RAPE", "GRASS", "HAY", "STRAW", "MILK", "Instant" };
+	static readonly string[] source = { "WHEAT", "CORN", "RAPE", "GRASS", "HAY", "STRAW", "MILK", "Instant", "BARN" };
 
 	static readonly Dictionary<string, string[]> translations = new Dictionary<string, string[]> {
 		{ "en", new string[0] },
-		{ "pl", new[] { "PSZENICA", "KUKURYDZA", "RZEPAK", "TRAWA", "SIANO", "SŁOMA", "MLEKO", "Natychmiast" } },
-		{ "de", new[] { "WEIZEN", "MAIS", "RAPS", "GRAS", "HEU", "STROH", "MILCH", "Sofort" } },
-		{ "fr", new[] { "BLÉ", "MAÏS", "COLZA", "HERBE", "FOIN", "PAILLE", "LAIT", "Immédiat" } },
-		{ "es", new[] { "TRIGO", "MAÍZ", "COLZA", "HIERBA", "HENO", "PAJA", "LECHE", "Inmediato" } },
-		{ "it", new[] { "GRANO", "MAIS", "COLZA", "ERBA", "FIENO", "PAGLIA", "LATTE", "Immediato" } },
-		{ "pt", new[] { "TRIGO", "MILHO", "COLZA", "ERVA", "FENO", "PALHA", "LEITE", "Imediato" } },
-		{ "ru", new[] { "ПШЕНИЦА", "КУКУРУЗА", "РАПС", "ТРАВА", "СЕНО", "СОЛОМА", "МОЛОКО", "Мгновенно" } }
+		{ "pl", new[] { "PSZENICA", "KUKURYDZA", "RZEPAK", "TRAWA", "SIANO", "SŁOMA", "MLEKO", "Natychmiast", "STODOŁA" } },
+		{ "de", new[] { "WEIZEN", "MAIS", "RAPS", "GRAS", "HEU", "STROH", "MILCH", "Sofort", "SCHEUNE" } },
+		{ "fr", new[] { "BLÉ", "MAÏS", "COLZA", "HERBE", "FOIN", "PAILLE", "LAIT", "Immédiat", "GRANGE" } },
+		{ "es", new[] { "TRIGO", "MAÍZ", "COLZA", "HIERBA", "HENO", "PAJA", "LECHE", "Inmediato", "GRANERO" } },
+		{ "it", new[] { "GRANO", "MAIS", "COLZA", "ERBA", "FIENO", "PAGLIA", "LATTE", "Immediato", "FIENILE" } },
+		{ "pt", new[] { "TRIGO", "MILHO", "COLZA", "ERVA", "FENO", "PALHA", "LEITE", "Imediato", "CELEIRO" } },
+		{ "ru", new[] { "ПШЕНИЦА", "КУКУРУЗА", "РАПС", "ТРАВА", "СЕНО", "СОЛОМА", "МОЛОКО", "Мгновенно", "АМБАР" } }
 	};
 
 	static string current;

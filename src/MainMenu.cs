@@ -15,7 +15,7 @@ public class MainMenu : MonoBehaviour
 
     public void CloseMenu()
     {
-        EventsManager.GetInstance().ShowBuildingPopup(null, Player.GetInstance().networkPlayer);
+        EventsManager.GetInstance().HideBuildingPopup(Player.GetInstance().networkPlayer);
         GetComponent<RectTransform>().localPosition = new Vector3(0, GetComponent<RectTransform>().localPosition.y + 70, 0);
         UIControl.GetInstance().isMenuOpen = false;
     }

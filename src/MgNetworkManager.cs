@@ -95,8 +95,9 @@ public class MgNetworkManager : NetworkManager {
 	{		
 		if (pendingConnections.Contains (conn.connectionId)) {
 			pendingConnections.Remove (conn.connectionId);
-			if (approveWindowLocation.childCount > 0) {
-				Destroy (approveWindowLocation.GetChild (0).gameObject);
+			Transform panel = approveWindowLocation.Find ("Approve" + conn.connectionId);
+			if (panel != null) {
+				Destroy (panel.gameObject);
 			}
 		}
 
@@ -202,6 +203,7 @@ public class MgNetworkManager : NetworkManager {
 			if (pendingConnections.Contains (conn.connectionId) == false) {
 				pendingConnections.Add (conn.connectionId);
 				UIConnectionApprouvePanel panel = Instantiate (ucap);
+				panel.name = "Approve" + conn.connectionId;
 				panel.transform.SetParent (approveWindowLocation);
 				panel.transform.localPosition = Vector3.zero;
 				panel.transform.localScale = Vector3.one;

@@ -323,7 +323,15 @@ public class MgNetworkPlayer : NetworkBehaviour {
 
 	// Cargo, changed with the player's authority
 
+	// One entry per product: more of a carried product adds to its entry.
 	public void CargoAdd(CargoProduct cp, FarmEquipment fe) {
+		for (int i = 0; i < fe.cargo.Count; i++) {
+			if (fe.cargo[i].farmProductPath == cp.farmProductPath) {
+				cp.amount += fe.cargo[i].amount;
+				fe.CmdCargoSet(i, cp);
+				return;
+			}
+		}
 		fe.CmdCargoAdd(cp);
 	}
 

@@ -258,6 +258,7 @@ public class PlantObject
     {
         isFertilized = true;
         Draw(Plants.GetInstance().fertilizeBrush);
+        currentField.needUpdate = true;
     }
 
     public Plants.PlantTypes GetPlantType()

@@ -40,7 +40,7 @@ public class ProductDealerBoxSell : MonoBehaviour
     public void Init()
     {
         button.GetComponent<Button>().onClick.RemoveAllListeners();
-        if (boxType == ProductDealerBox.BoxType.FARM)
+        if (boxType != ProductDealerBox.BoxType.FARM)
         {
             button.GetComponent<Button>().onClick.AddListener(() => { SellProduct(); });
             buttonTextSell.SetActive(true);

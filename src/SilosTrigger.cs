@@ -48,7 +48,7 @@ public class SilosTrigger : BuildingTrigger {
 			yield return new WaitForEndOfFrame();
 			// Stops as soon as the vehicle is empty or the building is full.
 			if(_currentProduct.amount > 0 && building.GetAvaiableCapacity() > 0){
-				_currentVehicle.RemoveCargo(_currentProduct.farmProductPath,1);
+				_currentProduct.amount -= _currentVehicle.RemoveCargo(_currentProduct.farmProductPath,1);
 				_currentProduct.farmProduct.amount++;
 			}else{
 				StopCoroutine("Load");

@@ -71,6 +71,7 @@ public class ToolHarvester : Tool
 										((Vehicle)equipment.connectedParent).StopAI();
 									}
 									MGNotifications.GetInstance().SendNotification(MGNotifications.NotificationTypes.TWO_TYPES_OF_CARGO);
+									return;
 								}
 								plant.HarvestPlant();
 								ps.Emit(((int) ps.emission.rate.constantMax));

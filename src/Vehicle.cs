@@ -412,7 +412,6 @@ public class Vehicle : FarmEquipment
 
     public void StartAI()
     {
-        NetworkisAIController = true;
         if (MGPaymentSystem.getInstance().getCoins() < 20)
         {
             MGNotifications.GetInstance().SendNotification(MGNotifications.NotificationTypes.AI_NOMONEY);
@@ -420,6 +419,7 @@ public class Vehicle : FarmEquipment
         }
         else
         {
+            NetworkisAIController = true;
             StartCoroutine("AICoroutine");
 
             gameObject.GetComponent<CarUserControl>().StartAIControl(activeField);

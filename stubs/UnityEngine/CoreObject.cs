@@ -50,7 +50,10 @@ namespace UnityEngine
                 if (type == typeof(GameObject)) { found.Add(go); continue; }
                 foreach (var c in go.components) if (type.IsInstanceOfType(c) && !c.destroyed) found.Add(c);
             }
-            return found.ToArray();
+            // An array of the asked type, as Unity's, so that (T[])FindObjectsOfType(typeof(T)) casts.
+            var typed = (Object[])Array.CreateInstance(type, found.Count);
+            found.CopyTo(typed);
+            return typed;
         }
 
         public static T Instantiate<T>(T original) where T : Object { return (T)Clone(original, null, null, null, false); }

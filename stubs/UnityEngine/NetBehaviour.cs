@@ -164,7 +164,8 @@ namespace UnityEngine.Networking
                 try { call(b); } catch (Exception e) { Debug.LogException(e); }
         }
 
-        // Unspawns: the object leaves the spawned objects, its owner and its player controller.
+        // Unspawns: the object leaves the spawned objects, its owner and its player controller (the local player stays
+        // local until it is destroyed, as on a client whose session ended).
         internal void Forget()
         {
             if (id.IsEmpty()) return;
@@ -173,7 +174,7 @@ namespace UnityEngine.Networking
             if (toClient != null) toClient.playerControllers.RemoveAll(p => ReferenceEquals(p.unetView, this));
             id = new NetworkInstanceId();
             owner = toClient = toServer = null;
-            localPlayer = serverStarted = clientStarted = false;
+            serverStarted = clientStarted = false;
             controllerId = -1;
         }
 

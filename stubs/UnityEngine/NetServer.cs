@@ -4,7 +4,7 @@
 // on a host it is the local client's; in a game started as a client, the host is played here too: NetworkServer.active stays
 // false, the manager's server callbacks run for that connection as if the host approved it, and a weaver-form command is
 // handled with NetworkServer.active reading true, as on the host. Other players join through the stand-in-only
-// NetworkServer.ConnectRemote(address). The session ends when its manager is destroyed (e.g. by Engine.Reset).
+// NetworkServer.ConnectRemote(address), also in a client's game. The session ends when its manager is destroyed (e.g. by Engine.Reset).
 using System.Collections.Generic;
 using System.Linq;
 
@@ -219,11 +219,18 @@ namespace UnityEngine.Networking
 
         // Stand-in only: another player's client connects from address (a name); the manager's OnServerConnect and
         // OnServerAddPlayer(conn, 0) run. conn.Disconnect() later is that player leaving (OnServerDisconnect).
+        // In a game joined as a client, it is another player of the host played here, spawned as that host would.
         public static NetworkConnection ConnectRemote(string address)
         {
-            if (!active || manager == null) { Debug.LogError("ConnectRemote: no server is running."); return null; }
+            if (manager == null || !(active || NetworkClient.active)) { Debug.LogError("ConnectRemote: no server is running."); return null; }
             var conn = new NetworkConnection(nextConnectionId++, address) { isReady = true };
             conns.Add(conn);
+            if (!active)
+            {
+                hostScope++;
+                try { AddPlayerForConnection(conn, Object.Instantiate(manager.playerPrefab), 0); } finally { hostScope--; }
+                return conn;
+            }
             manager.OnServerConnect(conn);
             manager.OnServerAddPlayer(conn, 0);
             return conn;
