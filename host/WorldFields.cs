@@ -199,9 +199,13 @@ public static partial class World
 		saleField = FieldObject(fieldForSale, new Vector3(40f, 0f, 30f), 4);
 		Fields fields = Fields.GetInstance();
 		fields.fields = new Field[] { field, saleField };
-		Fields.qualityLOD lod = new Fields.qualityLOD();
-		lod.fieldLOD = new Fields.FieldLOD[] { new Fields.FieldLOD() };
-		fields.qualitySettingsLOD = new Fields.qualityLOD[] { lod, lod, lod, lod };
+		// Plants are drawn farther away at a higher graphics quality.
+		fields.qualitySettingsLOD = new Fields.qualityLOD[3];
+		for (int q = 0; q < 3; q++) {
+			fields.qualitySettingsLOD[q] = new Fields.qualityLOD();
+			fields.qualitySettingsLOD[q].fieldLOD = new Fields.FieldLOD[] { new Fields.FieldLOD() };
+			fields.qualitySettingsLOD[q].fieldLOD[0].distance = 20f * (q + 1);
+		}
 
 		GameObject sale = Inactive("FieldActivator_1");
 		sale.transform.position = saleField.transform.position;

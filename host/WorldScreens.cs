@@ -191,16 +191,6 @@ public static partial class World
 		GameController.getInstance().invItemPrefab = invItemPrefab;
 		GameObject ui = UIControl.GetInstance().gameObject;
 
-		GameObject steering = SceneChild(UIControl.GetInstance().drivingContent, "Steering");
-		UIDrivingType driving = steering.AddComponent<UIDrivingType>();
-		driving.types = new UIDrivingType.DrivingType[2];
-		for (int i = 0; i < 2; i++) {
-			driving.types[i] = new UIDrivingType.DrivingType();
-			driving.types[i].type = (GameSteeringType.SteeringType)i;
-			driving.types[i].container = Child(steering, driving.types[i].type.ToString());
-		}
-		steering.SetActive(true);
-
 		GameObject menu = SceneChild(ui, "MainMenu");
 		menu.AddComponent<RectTransform>();
 		menu.AddComponent<MainMenu>();

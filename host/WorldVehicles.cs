@@ -200,7 +200,9 @@ public static partial class World
 		garage.confirmPopup = Popup<VehicleDealerConfirm>(garageUI, "Confirm");
 		garage.confirmPopup.vehicleName = UIText(garage.confirmPopup.gameObject, "Name");
 		garage.fullPopup = Popup<VehicleDealerFull>(garageUI, "Full");
+		garage.dealer = dealer;
 		garageUI.SetActive(true);
+		Child(spots, "GarageMark").AddComponent<GarageMarkActivator>().gameObject.AddComponent<BoxCollider>().isTrigger = true;
 	}
 
 	static UIDrivingType.DrivingType DrivingType(GameSteeringType.SteeringType type, GameObject container)

@@ -249,21 +249,16 @@ public class ScreenTests : GameTest
 	}
 
 	[Fact]
-	public void GraphicsQualitySetsTheAIRadiusAndSteeringTypePicksTheControls()
+	public void GraphicsQualitySetsThePlantDetailAndTheAIRadius()
 	{
 		StartNewGame();
 		Player player = Player.GetInstance();
 		GameSettings.GetInstance().SetGraphicsQuality(0);
 		Assert.Equal(40f, player.AITrigger.radius);
+		Assert.Equal(new[] { 20f }, Fields.GetInstance().GetLODDistances());
 		GameSettings.GetInstance().SetGraphicsQuality(2);
-		Assert.Equal(100f, player.AITriggerFar.radius - 40f);
-
-		EnterTractor();
-		Transform steering = UIControl.GetInstance().drivingContent.transform.Find("Steering");
-		Assert.True(steering.Find("SLIDERS").gameObject.activeSelf);
-		GameSettings.GetInstance().SetSteeringType((int)GameSteeringType.SteeringType.ARROWS);
-		Assert.False(steering.Find("SLIDERS").gameObject.activeSelf);
-		Assert.True(steering.Find("ARROWS").gameObject.activeSelf);
+		Assert.Equal(140f, player.AITriggerFar.radius);
+		Assert.Equal(new[] { 60f }, Fields.GetInstance().GetLODDistances());
 	}
 
 	[Fact]

@@ -400,7 +400,8 @@ public class VehicleTests : GameTest, System.IDisposable
 	{
 		Start();
 		VehicleDealer dealer = World.dealer;
-		dealer.gameObject.SetActive(true);
+		GameObject.Find("Garage/GarageMark").SendMessage("OnTriggerEnter", Player.GetInstance().GetComponent<Collider>());
+		Assert.True(dealer.gameObject.activeSelf);
 		DealerCarBox box = dealer.transform.Find("Pickup").GetComponent<DealerCarBox>();
 		box.Buy();
 		Assert.True(Open(dealer.buyConfirm));
