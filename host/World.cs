@@ -292,7 +292,6 @@ public static partial class World
 		gc.SetActive(true);
 
 		Inactive("VehiclesManager").AddComponent<VehiclesManager>().gameObject.SetActive(true);
-		Inactive("MGNotifications").AddComponent<MGNotifications>().gameObject.SetActive(true);
 		Inactive("DayCycle").AddComponent<DayCycle>().gameObject.SetActive(true);
 		Inactive("Fields").AddComponent<Fields>().gameObject.SetActive(true);
 		Inactive("Plants").AddComponent<Plants>().gameObject.SetActive(true);
@@ -364,6 +363,9 @@ public static partial class World
 		UICoinUpdate coins = Child(ui, "CoinBox").AddComponent<UICoinUpdate>();
 		coins.coinValue = UIText(coins.gameObject, "Coins");
 		ui.SetActive(true);
+		GameObject notices = Inactive("MGNotifications");
+		notices.AddComponent<MGNotifications>().popup = UIText(ui, "Notice");
+		notices.SetActive(true);
 
 		GameObject noFuel = Inactive("NoFuel");
 		UIFuelPopup fuelPopup = noFuel.AddComponent<UIFuelPopup>();

@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityEngine.UI;
 using System.Collections.Generic;
 
 // In-game notices (hints and warnings) shown to the player through EventsManager.
@@ -33,20 +34,14 @@ public class MGNotifications : MonoBehaviour
     // The notices sent so far, newest last.
     public List<Notification> notifications = new List<Notification>();
 
+    // Where the newest notice shows on the HUD.
+    public Text popup;
+
     public static MGNotifications GetInstance()
     {
         if (_instance == null)
         {
-            GameObject go = GameObject.Find("MGNotifications");
-            if (go == null)
-            {
-                go = new GameObject("MGNotifications");
-            }
-            _instance = go.GetComponent<MGNotifications>();
-            if (_instance == null)
-            {
-                _instance = go.AddComponent<MGNotifications>();
-            }
+            _instance = GameObject.Find("MGNotifications").GetComponent<MGNotifications>();
         }
         return _instance;
     }
@@ -58,10 +53,9 @@ public class MGNotifications : MonoBehaviour
         n.building = building;
         n.product = product;
         notifications.Add(n);
-        if (EventsManager.GetInstance() != null)
-        {
-            EventsManager.GetInstance().UpdateNotificationCount();
-            EventsManager.GetInstance().ShowNotificationPopup();
-        }
+        popup.text = type + (building != null ? " " + building.buildingName : "") + (product != null ? " " + product.productName : "");
+        popup.gameObject.SetActive(true);
+        EventsManager.GetInstance().UpdateNotificationCount();
+        EventsManager.GetInstance().ShowNotificationPopup();
     }
 }

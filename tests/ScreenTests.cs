@@ -57,6 +57,7 @@ public class ScreenTests : GameTest
 
 		MGNotifications.GetInstance().SendNotification(MGNotifications.NotificationTypes.LOW_FUEL);
 		Assert.Equal(MGNotifications.NotificationTypes.LOW_FUEL, MGNotifications.GetInstance().notifications.Last().type);
+		Assert.Equal("LOW_FUEL", GameObject.Find("UI/Notice").GetComponent<Text>().text);
 
 		MainMenu menu = Object.FindObjectOfType<MainMenu>();
 		menu.OpenMenu();
