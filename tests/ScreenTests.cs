@@ -293,8 +293,9 @@ public class ScreenTests : GameTest
 	{
 		Engine.RunFrame();
 		Assert.False(GameObject.Find("UI").transform.Find("LinkBanner").gameObject.activeSelf);
+		string page = WebServer.asked.Last();
 		try {
-			WebServer.Serve("farmingpro-link.php", "1");
+			WebServer.Serve(page, "1");
 			World.Build();
 			StartNewGame();
 			GameObject link = GameObject.Find("LinkActivator");
@@ -306,13 +307,13 @@ public class ScreenTests : GameTest
 			link.SendMessage("OnTriggerExit", walker);
 			Assert.False(popup.GetBool("Open"));
 
-			WebServer.Serve("farmingpro-link.php", "0");
+			WebServer.Serve(page, "0");
 			World.Build();
 			Engine.RunFrame();
 			Assert.Null(GameObject.Find("LinkActivator"));
 			Assert.Null(GameObject.Find("LinkBanner"));
 		} finally {
-			WebServer.Serve("farmingpro-link.php", null);
+			WebServer.Serve(page, null);
 		}
 	}
 

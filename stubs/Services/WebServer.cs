@@ -8,6 +8,8 @@ using System.IO;
 public static class WebServer
 {
     static readonly Dictionary<string, string> bodies = new Dictionary<string, string>();
+    // The paths asked so far, oldest first.
+    public static readonly List<string> asked = new List<string>();
 
     // A null body removes the answer.
     public static void Serve(string path, string body)
@@ -22,6 +24,7 @@ public static class WebServer
         string path = (Uri.TryCreate(url, UriKind.Absolute, out uri) ? uri.AbsolutePath : url).TrimStart('/');
         string body, root = Environment.GetEnvironmentVariable("GAME_WEB_ROOT");
         error = null;
+        asked.Add(path);
         if (bodies.TryGetValue(path, out body)) return body;
         if (!string.IsNullOrEmpty(root) && path.Length > 0 && File.Exists(Path.Combine(root, path))) return File.ReadAllText(Path.Combine(root, path));
         error = "404 Not Found";
