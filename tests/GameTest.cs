@@ -1,11 +1,12 @@
 using System;
 using System.IO;
 using UnityEngine;
+using UnityStandardAssets.CrossPlatformInput;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-// Each test plays in a world of its own, with its own save folder, as a fresh run of the game.
+// Each test plays in a world of its own, with its own save folder and the input at rest, as a fresh run of the game.
 public abstract class GameTest : IDisposable
 {
 	protected readonly string dataPath = Path.Combine(Path.GetTempPath(), "farmtest-" + Guid.NewGuid().ToString("N"));
@@ -13,6 +14,9 @@ public abstract class GameTest : IDisposable
 	protected GameTest()
 	{
 		Environment.SetEnvironmentVariable("GAME_DATA_PATH", dataPath);
+		foreach (string axis in new[] { "Horizontal", "Vertical", "Mouse X", "Mouse Y" }) {
+			CrossPlatformInputManager.VirtualAxisReference(axis).Update(0f);
+		}
 		World.Build();
 	}
 

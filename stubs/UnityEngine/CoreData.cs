@@ -9,8 +9,6 @@ using System.Text;
 namespace UnityEngine
 {
     public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
-    public enum SystemLanguage { English = 10, French = 14, German = 15, Italian = 21, Polish = 30, Portuguese = 31, Russian = 33, Spanish = 34, Unknown = 42 }
-    public enum NetworkReachability { NotReachable = 0, ReachableViaCarrierDataNetwork = 1, ReachableViaLocalAreaNetwork = 2 }
 
     public static class Application
     {
@@ -26,18 +24,9 @@ namespace UnityEngine
             }
         }
         public static string dataPath { get { return persistentDataPath; } }
-        public static string temporaryCachePath { get { return persistentDataPath; } }
         public static bool isPlaying { get { return true; } }
-        public static bool isMobilePlatform { get { return false; } }
-        public static bool isEditor { get { return false; } }
         public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
-        public static SystemLanguage systemLanguage { get { return SystemLanguage.English; } }
-        public static NetworkReachability internetReachability { get { return NetworkReachability.ReachableViaLocalAreaNetwork; } }
-        public static string version { get { return "1.0"; } }
-        public static int targetFrameRate { get; set; }
-        public static bool runInBackground { get; set; }
-        public static string loadedLevelName { get { return SceneManagement.SceneManager.GetActiveScene().name; } }
-        public static void LoadLevelAdditive(string name) { SceneManagement.SceneManager.LoadScene(name, SceneManagement.LoadSceneMode.Additive); }
+        public static void LoadLevelAdditive(string name) { SceneManagement.SceneManager.Declare(name); }
         public static void OpenURL(string url) { Debug.Log("OpenURL " + url); }
         public static void Quit() { Engine.Quit(); }
     }
@@ -85,7 +74,6 @@ namespace UnityEngine
         public static string GetString(string key, string defaultValue) { return Values.TryGetValue(key, out var v) && v is string s ? s : defaultValue; }
         public static bool HasKey(string key) { return Values.ContainsKey(key); }
         public static void DeleteKey(string key) { if (Values.Remove(key)) dirty = true; }
-        public static void DeleteAll() { Values.Clear(); dirty = true; }
         public static void Save()
         {
             var sb = new StringBuilder();
@@ -115,22 +103,18 @@ namespace UnityEngine
             return assets.Where(kv => prefix == "" || kv.Key == prefix || kv.Key.StartsWith(prefix + "/")).Select(kv => kv.Value as T).Where(a => a != null).ToArray();
         }
         public static Object[] LoadAll(string path) { return LoadAll<Object>(path); }
-        public static void UnloadUnusedAssets() { }
     }
 
     public static class Debug
     {
         // The stand-in's own switch: false keeps plain logs off the console (errors always show).
         public static bool verbose = Environment.GetEnvironmentVariable("GAME_VERBOSE") == "1";
-        public static bool isDebugBuild { get { return true; } }
         public static void Log(object message) { if (verbose) Console.WriteLine(message); }
         public static void Log(object message, Object context) { Log(message); }
-        public static void LogFormat(string format, params object[] args) { Log(string.Format(format, args)); }
         public static void LogWarning(object message) { if (verbose) Console.WriteLine("Warning: " + message); }
         public static void LogWarning(object message, Object context) { LogWarning(message); }
         public static void LogError(object message) { Console.Error.WriteLine("Error: " + message); }
         public static void LogError(object message, Object context) { LogError(message); }
-        public static void LogErrorFormat(string format, params object[] args) { LogError(string.Format(format, args)); }
         public static void LogException(Exception exception) { Console.Error.WriteLine("Exception: " + exception); }
         public static void DrawLine(Vector3 start, Vector3 end) { }
         public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration = 0f) { }
@@ -142,36 +126,20 @@ namespace UnityEngine
     {
         public static int width { get { return 1280; } }
         public static int height { get { return 720; } }
-        public static float dpi { get { return 96f; } }
-        public static int sleepTimeout { get; set; }
     }
-
-    public struct Touch { public int fingerId; public Vector2 position; public Vector2 deltaPosition; }
 
     public static class Input
     {
         public static int touchCount { get { return 0; } }
-        public static Touch GetTouch(int index) { throw new ArgumentOutOfRangeException(nameof(index)); }
-        public static Vector3 mousePosition { get { return Vector3.zero; } }
-        public static bool GetMouseButton(int button) { return false; }
-        public static bool GetMouseButtonDown(int button) { return false; }
-        public static bool GetMouseButtonUp(int button) { return false; }
-        public static bool GetKey(string name) { return false; }
-        public static bool GetKeyDown(string name) { return false; }
         public static float GetAxis(string name) { return 0f; }
     }
 }
 
 namespace UnityEngine.SceneManagement
 {
-    public enum LoadSceneMode { Single = 0, Additive = 1 }
-
     public struct Scene
     {
-        public string name { get; internal set; }
         public bool isLoaded { get; internal set; }
-        public int buildIndex { get; internal set; }
-        public bool IsValid() { return name != null; }
     }
 
     // Knows the scene names that the start declares loaded; no scene file is read.
@@ -179,18 +147,9 @@ namespace UnityEngine.SceneManagement
     {
         static readonly List<string> loaded = new List<string>();
         public static void Declare(string name) { if (!loaded.Contains(name)) loaded.Add(name); }
-        public static Scene GetActiveScene() { return loaded.Count > 0 ? GetSceneByName(loaded[0]) : new Scene { name = "", buildIndex = -1 }; }
         public static Scene GetSceneByName(string name)
         {
-            int i = loaded.IndexOf(name);
-            return i < 0 ? new Scene { buildIndex = -1 } : new Scene { name = name, isLoaded = true, buildIndex = i };
-        }
-        public static int sceneCount { get { return loaded.Count; } }
-        public static void LoadScene(string name) { LoadScene(name, LoadSceneMode.Single); }
-        public static void LoadScene(string name, LoadSceneMode mode)
-        {
-            if (mode == LoadSceneMode.Single) loaded.Clear();
-            Declare(name);
+            return new Scene { isLoaded = loaded.Contains(name) };
         }
     }
 }

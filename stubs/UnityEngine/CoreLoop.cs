@@ -12,18 +12,12 @@ namespace UnityEngine
         public static float time { get; internal set; }
         public static float deltaTime { get; internal set; } = 0.1f;
         public static float fixedDeltaTime { get { return deltaTime; } set { } }
-        public static float unscaledDeltaTime { get { return deltaTime; } }
-        public static float unscaledTime { get { return time; } }
-        public static float realtimeSinceStartup { get { return time; } }
-        public static float timeSinceLevelLoad { get { return time; } }
-        public static float fixedTime { get { return time; } }
-        public static float timeScale { get; set; } = 1f;
         public static int frameCount { get; internal set; }
     }
 
     public static class Engine
     {
-        internal class Invocation { public string method; public float at; public float repeat; }
+        internal class Invocation { public string method; public float at; }
 
         static readonly List<GameObject> objects = new List<GameObject>();
         static readonly HashSet<GameObject> kept = new HashSet<GameObject>();
@@ -96,7 +90,7 @@ namespace UnityEngine
             foreach (var inv in b.invokes.ToArray())
             {
                 if (inv.at > Time.time + 1e-4f || b.destroyed) continue;
-                if (inv.repeat < 0) b.invokes.Remove(inv); else inv.at += Math.Max(inv.repeat, Time.deltaTime);
+                b.invokes.Remove(inv);
                 Invoke(b, inv.method, null);
             }
         }
@@ -176,7 +170,6 @@ namespace UnityEngine
     public class YieldInstruction { }
     public sealed class WaitForSeconds : YieldInstruction { internal float seconds; public WaitForSeconds(float seconds) { this.seconds = seconds; } }
     public sealed class WaitForEndOfFrame : YieldInstruction { }
-    public sealed class WaitForFixedUpdate : YieldInstruction { }
     public abstract class CustomYieldInstruction : IEnumerator
     {
         public abstract bool keepWaiting { get; }
@@ -184,8 +177,6 @@ namespace UnityEngine
         public bool MoveNext() { return keepWaiting; }
         public void Reset() { }
     }
-    public sealed class WaitUntil : CustomYieldInstruction { readonly Func<bool> p; public WaitUntil(Func<bool> predicate) { p = predicate; } public override bool keepWaiting { get { return !p(); } } }
-    public sealed class WaitWhile : CustomYieldInstruction { readonly Func<bool> p; public WaitWhile(Func<bool> predicate) { p = predicate; } public override bool keepWaiting { get { return p(); } } }
 
     // A running coroutine: a stack of enumerators, resumed by the player loop when what it waits for is done.
     public sealed class Coroutine : YieldInstruction

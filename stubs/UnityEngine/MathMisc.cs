@@ -9,12 +9,6 @@ namespace UnityEngine
         static System.Random s_Rng = new System.Random();
         static readonly object s_Lock = new object();
 
-        // Reseeds the generator, for repeatable runs.
-        public static void InitState(int seed)
-        {
-            lock (s_Lock) s_Rng = new System.Random(seed);
-        }
-
         // Uniform in [0, 1], both ends included.
         public static float value
         {
@@ -122,26 +116,6 @@ namespace UnityEngine
             return Array.IndexOf(m_Keys, key);
         }
 
-        public float Evaluate(float time)
-        {
-            int n = m_Keys.Length;
-            if (n == 0) return 0f;
-            if (time <= m_Keys[0].time) return m_Keys[0].value;
-            if (time >= m_Keys[n - 1].time) return m_Keys[n - 1].value;
-            for (int i = 1; i < n; i++)
-            {
-                Keyframe b = m_Keys[i];
-                if (time <= b.time)
-                {
-                    Keyframe a = m_Keys[i - 1];
-                    float span = b.time - a.time;
-                    if (span <= 0f) return b.value;
-                    return a.value + (b.value - a.value) * ((time - a.time) / span);
-                }
-            }
-            return m_Keys[n - 1].value;
-        }
-
         void SortKeys()
         {
             // Stable sort by time.
@@ -195,22 +169,5 @@ namespace UnityEngine
             return -1;
         }
 
-        public static string LayerToName(int layer)
-        {
-            if (layer < 0 || layer >= s_Names.Length) return "";
-            return s_Names[layer];
-        }
-
-        public static int GetMask(params string[] layerNames)
-        {
-            int mask = 0;
-            if (layerNames == null) return 0;
-            foreach (string name in layerNames)
-            {
-                int layer = NameToLayer(name);
-                if (layer != -1) mask |= 1 << layer;
-            }
-            return mask;
-        }
     }
 }

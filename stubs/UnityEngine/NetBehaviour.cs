@@ -8,12 +8,9 @@ namespace UnityEngine.Networking
 {
     public class CommandAttribute : Attribute { public int channel; }
     public class ClientRpcAttribute : Attribute { public int channel; }
-    public class TargetRpcAttribute : Attribute { public int channel; }
-    public class SyncVarAttribute : Attribute { public string hook; }
+    public class SyncVarAttribute : Attribute { }
     public class ServerAttribute : Attribute { }
     public class ServerCallbackAttribute : Attribute { }
-    public class ClientAttribute : Attribute { }
-    public class ClientCallbackAttribute : Attribute { }
 
     [Serializable]
     public struct NetworkInstanceId

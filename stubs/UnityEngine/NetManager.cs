@@ -12,7 +12,6 @@ namespace UnityEngine.Networking
         static NetworkManager instance;
         public GameObject playerPrefab;
         public string networkAddress = "localhost";
-        public int networkPort = 7777;
         public bool autoCreatePlayer = true;
         [NonSerialized] public NetworkClient client;
         [NonSerialized] public bool isNetworkActive;
@@ -66,7 +65,6 @@ namespace UnityEngine.Networking
         }
 
         public void StopHost() { Stop(true, true, true); }
-        public void StopServer() { Stop(false, true, false); }
         public void StopClient() { Stop(false, false, true); }
 
         // A callback that stops again (e.g. through the game's Disconnect) does nothing.
@@ -117,15 +115,12 @@ namespace UnityEngine.Networking
     public class NetworkDiscovery : MonoBehaviour
     {
         static readonly List<NetworkDiscovery> listening = new List<NetworkDiscovery>();
-        public string broadcastData = "HELLO";
         public bool running { get; private set; }
         public bool isServer { get; private set; }
         public bool isClient { get; private set; }
 
         public bool Initialize() { return true; }
         public bool StartAsClient() { if (running) return false; running = isClient = true; listening.Add(this); return true; }
-        public bool StartAsServer() { if (running) return false; running = isServer = true; return true; }
-        public void StopBroadcast() { running = isClient = isServer = false; listening.Remove(this); }
         public virtual void OnReceivedBroadcast(string fromAddress, string data) { }
 
         // Stand-in only: a broadcast from fromAddress reaches every running listening NetworkDiscovery.

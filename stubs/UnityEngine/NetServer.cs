@@ -82,7 +82,6 @@ namespace UnityEngine.Networking
         static int nextConnectionId;
 
         public static bool active { get { return (listening && Object.IsAlive(manager)) || hostScope > 0; } }
-        public static bool localClientActive { get { return active && NetworkClient.active && local != null; } }
         public static List<NetworkConnection> connections { get { return conns; } }
 
         // A manager starts a server or a client; what an ended or abandoned session left behind is cleared.

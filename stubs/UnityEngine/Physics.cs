@@ -12,7 +12,6 @@ namespace UnityEngine
     {
         public bool enabled = true;
         public bool isTrigger;
-        public Rigidbody attachedRigidbody { get { return GetComponentInParent<Rigidbody>(); } }
         // World axis-aligned bounds of the shape.
         public virtual Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
 

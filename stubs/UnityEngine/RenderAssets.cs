@@ -31,7 +31,6 @@ namespace UnityEngine
         public Texture2D(int width, int height) { Allocate(width, height); }
         public Texture2D(int width, int height, TextureFormat format, bool mipmap) { Allocate(width, height); }
 
-        public Color GetPixel(int x, int y) { return pixels[Mathf.Clamp(y, 0, h - 1) * w + Mathf.Clamp(x, 0, w - 1)]; }
         public void SetPixel(int x, int y, Color color) { if (x >= 0 && y >= 0 && x < w && y < h) pixels[y * w + x] = color; }
 
         // Copies the rectangle of RenderTexture.active (bottom-left origin) to (destX, destY).
@@ -164,7 +163,6 @@ namespace UnityEngine
         public Material(Material source) { shader = source.shader; name = source.name; props = new Dictionary<string, object>(source.props); }
 
         public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
-        public Texture mainTexture { get { return props.TryGetValue("_MainTex", out var t) ? (Texture)t : null; } set { props["_MainTex"] = value; } }
         public void SetColor(string name, Color value) { props[name] = value; }
         public Color GetColor(string name) { return props.TryGetValue(name, out var c) ? (Color)c : Color.white; }
         public void SetFloat(string name, float value) { props[name] = value; }
@@ -172,5 +170,4 @@ namespace UnityEngine
         public void SetTexture(string name, Texture value) { props[name] = value; }
     }
 
-    public class Font : Object { }
 }
