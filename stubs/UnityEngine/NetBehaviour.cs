@@ -33,7 +33,6 @@ namespace UnityEngine.Networking
     {
         [SerializeField] string m_Value;
         public static NetworkHash128 Parse(string text) { NetworkHash128 h; h.m_Value = text ?? ""; return h; }
-        public bool IsValid() { return !string.IsNullOrEmpty(m_Value); }
         public override bool Equals(object obj) { return obj is NetworkHash128 other && (other.m_Value ?? "") == (m_Value ?? ""); }
         public override int GetHashCode() { return (m_Value ?? "").GetHashCode(); }
         public override string ToString() { return m_Value ?? ""; }
