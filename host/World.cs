@@ -102,9 +102,9 @@ public static partial class World
 		return p;
 	}
 
-	public static FarmBuilding Building(string name, FarmBuilding.buildingTypes type, int capacity, params FarmProduct[] products)
+	public static T Building<T>(string name, FarmBuilding.buildingTypes type, int capacity, params FarmProduct[] products) where T : FarmBuilding
 	{
-		FarmBuilding b = Asset<FarmBuilding>(name);
+		T b = Asset<T>(name);
 		b.buildingName = name;
 		b.buildingType = type;
 		b.capacity = capacity;
@@ -177,10 +177,10 @@ public static partial class World
 		milk = Product<FarmProduct>("Milk", "l", 2, 1);
 		cow = Product<FarmAnimal>("Cow", "", 1000, 1);
 
-		silo = Building("Silo", FarmBuilding.buildingTypes.SILO, 100000, wheat, corn);
-		barn = Building("Barn", FarmBuilding.buildingTypes.STORE_HOUSE, 100000, wheatSeed, cornSeed, grassSeed, fertilizer, hay, straw, grass);
-		fuelTank = Building("FuelTank", FarmBuilding.buildingTypes.FUEL_CONTAINER, 10000, fuel);
-		cowshed = Building("Cowshed", FarmBuilding.buildingTypes.COWSHED, 10000, cow, milk);
+		silo = Building<FarmBuilding>("Silo", FarmBuilding.buildingTypes.SILO, 100000, wheat, corn);
+		barn = Building<FarmBuilding>("Barn", FarmBuilding.buildingTypes.STORE_HOUSE, 100000, wheatSeed, cornSeed, grassSeed, fertilizer, hay, straw, grass);
+		fuelTank = Building<FarmBuilding>("FuelTank", FarmBuilding.buildingTypes.FUEL_CONTAINER, 10000, fuel);
+		cowshed = Building<CowShedBuilding>("Cowshed", FarmBuilding.buildingTypes.COWSHED, 10000, cow, milk);
 		Stock(silo, wheat, 2000);
 		Stock(barn, wheatSeed, 1000);
 		Stock(barn, fertilizer, 1000);

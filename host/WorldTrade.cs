@@ -23,16 +23,8 @@ public static partial class World
 		tractorAsset.capacity = 5000;
 		tractorAsset.canPickUp = new FarmProduct[] { wheat, corn, wheatSeed, fertilizer, hay, cow };
 
-		// The cowshed is a CowShedBuilding: its animal places come from the cow upgrade.
-		CowShedBuilding shed = Asset<CowShedBuilding>("Cowshed");
-		shed.buildingName = cowshed.buildingName;
-		shed.buildingType = cowshed.buildingType;
-		shed.capacity = cowshed.capacity;
-		shed.iconName = cowshed.iconName;
-		shed.buildingProducts = cowshed.buildingProducts;
-		buildings[buildings.IndexOf(cowshed)] = shed;
-		Object.DestroyImmediate(cowshed);
-		cowshed = shed;
+		// The cowshed's animal places come from the cow upgrade.
+		CowShedBuilding shed = (CowShedBuilding)cowshed;
 		cowPlaces = Upgrade<CowShedBuildingUpgrade>("CowPlaces", FarmBuildingUpgrade.FarmBuildingUpgradeTypes.ANIMAL, 10, 20, 2000);
 		cowPlaces.animalType = cow;
 		cowPlaces.value = 5;
