@@ -143,6 +143,20 @@ public static partial class World
 		return vd;
 	}
 
+	// A vehicle model of the dealer's catalogue; its prefab is registered at its resources path.
+	public static FarmCar Car(string name, FarmVehicle.FarmVehicleTypes type, int fuelTank, int price, int power)
+	{
+		FarmCar car = Asset<FarmCar>(name);
+		car.vehicleName = name;
+		car.vehicleType = type;
+		car.resourcesPath = "Vehicles/" + name;
+		car.fuel = fuelTank;
+		car.coinPrice = price;
+		car.power = power;
+		store.Add(car);
+		return car;
+	}
+
 	public static GameObject MapIcon(string name)
 	{
 		GameObject icon = Child(prefabs, name);
@@ -188,14 +202,7 @@ public static partial class World
 
 		vehicleIconPrefab = MapIcon("VehicleIcon");
 		playerPrefab = BuildPlayerPrefab();
-		tractorAsset = Asset<FarmCar>("Tractor");
-		tractorAsset.vehicleName = "Tractor";
-		tractorAsset.vehicleType = FarmVehicle.FarmVehicleTypes.Tractor;
-		tractorAsset.resourcesPath = "Vehicles/Tractor";
-		tractorAsset.fuel = 200;
-		tractorAsset.coinPrice = 20000;
-		tractorAsset.power = 200;
-		store.Add(tractorAsset);
+		tractorAsset = Car("Tractor", FarmVehicle.FarmVehicleTypes.Tractor, 200, 20000, 200);
 		tractorPrefab = VehiclePrefab(tractorAsset);
 		DefaultVehicle(tractorAsset, new Vector3(10f, 0f, 0f), 200);
 		FieldAssets();

@@ -33,11 +33,12 @@ public static partial class World
 		activate.deactivate = deactivate;
 
 		// The tools carry what they load and gather; the field tractor carries nothing itself.
-		fieldTractorAsset = Car("FieldTractor", FarmVehicle.FarmVehicleTypes.Tractor, 0);
+		fieldTractorAsset = Car("FieldTractor", FarmVehicle.FarmVehicleTypes.Tractor, 300, 30000, 300);
 		GameObject tractor = VehiclePrefab(fieldTractorAsset);
 		Connection(tractor, FarmEquipment.VehicleSlotType.BACK, -3f);
 		Connection(tractor, FarmEquipment.VehicleSlotType.FRONT, 3f);
-		harvesterAsset = Car("Harvester", FarmVehicle.FarmVehicleTypes.Harvester, 8000);
+		harvesterAsset = Car("Harvester", FarmVehicle.FarmVehicleTypes.Harvester, 300, 30000, 300);
+		harvesterAsset.capacity = 8000;
 		Connection(VehiclePrefab(harvesterAsset), FarmEquipment.VehicleSlotType.FRONT_HARVESTER, 3f);
 
 		plough = ToolAsset(ToolPrefab<PlowTool>("Plough", FarmEquipment.VehicleSlotType.BACK, 0));
@@ -92,20 +93,6 @@ public static partial class World
 		bl.path.points = new AnimationPoint[] { Child(pick, "Lift").AddComponent<AnimationPoint>(), Child(pick, "Load").AddComponent<AnimationPoint>() };
 		bl.path.points[1].isLoadingPoint = true;
 		bl.path.points[1].transform.localPosition = new Vector3(0f, 1f, 0f);
-	}
-
-	static FarmCar Car(string name, FarmVehicle.FarmVehicleTypes type, int capacity)
-	{
-		FarmCar car = Asset<FarmCar>(name);
-		car.vehicleName = name;
-		car.vehicleType = type;
-		car.resourcesPath = "Vehicles/" + name;
-		car.fuel = 300;
-		car.coinPrice = 30000;
-		car.power = 300;
-		car.capacity = capacity;
-		store.Add(car);
-		return car;
 	}
 
 	static void Connection(GameObject vehicle, FarmEquipment.VehicleSlotType slot, float z)

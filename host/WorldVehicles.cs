@@ -20,14 +20,7 @@ public static partial class World
 	static partial void VehicleAssets()
 	{
 		CabCamera(tractorPrefab);
-		pickupAsset = Asset<FarmCar>("Pickup");
-		pickupAsset.vehicleName = "Pickup";
-		pickupAsset.vehicleType = FarmVehicle.FarmVehicleTypes.Other;
-		pickupAsset.resourcesPath = "Vehicles/Pickup";
-		pickupAsset.fuel = 100;
-		pickupAsset.coinPrice = 8000;
-		pickupAsset.power = 80;
-		store.Add(pickupAsset);
+		pickupAsset = Car("Pickup", FarmVehicle.FarmVehicleTypes.Other, 100, 8000, 80);
 		CabCamera(VehiclePrefab(pickupAsset));
 		detachAction = Asset<FarmVehicleAction>("Detach");
 		detachAction.action = FarmVehicleAction.FarmBuildingActions.DISCONNECT;

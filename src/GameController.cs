@@ -70,12 +70,17 @@ public class GameController : MonoBehaviour {
 		if (NetworkServer.active || isGameActive) {
 			return;
 		}
-		if (menuCanvas == null) {
-			menuCanvas = GameObject.Find("MenuCanvas");
-		}
+		FindMenu();
 		isGameActive = true;
 		if (OnGameStarted != null) {
 			OnGameStarted();
+		}
+	}
+
+	// The network callbacks show the menu again when the session stops, and then forget it.
+	void FindMenu() {
+		if (menuCanvas == null) {
+			menuCanvas = GameObject.Find("MenuCanvas");
 		}
 	}
 
@@ -90,9 +95,7 @@ public class GameController : MonoBehaviour {
 		currentSlot = slot.slotNumber;
 		currentSlotObject = slot;
 		MGPaymentSystem.getInstance().slotNum = currentSlot;
-		if (menuCanvas == null) {
-			menuCanvas = GameObject.Find("MenuCanvas");
-		}
+		FindMenu();
 		NetworkManager.singleton.StartHost();
 		StartCoroutine("WaitForServerPlayer");
 	}

@@ -5,6 +5,17 @@ using Xunit;
 public class FieldTests : GameTest
 {
 	// Bought in the store, driven into with the vehicle (the contact's trigger messages), switched on over the field.
+	// The field tractor at the field's edge sows the cell under it from 5 units of seed loaded at the barn.
+	static FieldTool SowWithFiveSeeds()
+	{
+		Vehicle tractor = Tractor(0, 0f, 30f);
+		FieldTool seeder = Hitch(World.seeder, tractor);
+		Load(tractor, World.wheatSeed, 5);
+		SwitchOn(seeder);
+		Engine.RunFrames(2);
+		return seeder;
+	}
+
 	static FieldTool Hitch(FarmTool asset, Vehicle vehicle)
 	{
 		VehiclesManager.GetInstance().Add(asset);
@@ -126,11 +137,7 @@ public class FieldTests : GameTest
 	public void SownCropGrowsStageByStageToItsLastStage()
 	{
 		StartNewGame();
-		Vehicle tractor = Tractor(0, 0f, 30f);
-		FieldTool seeder = Hitch(World.seeder, tractor);
-		Load(tractor, World.wheatSeed, 5);
-		SwitchOn(seeder);
-		Engine.RunFrames(2);
+		FieldTool seeder = SowWithFiveSeeds();
 		PlantObject cell = Cell(0f, 30f);
 		Assert.Contains(cell, World.field.seededPlants);
 		cell.plantTime -= 45;
@@ -263,11 +270,7 @@ public class FieldTests : GameTest
 	{
 		GameSlots.GameSlot slot = StartNewGame();
 		byte[] bare = Ground();
-		Vehicle tractor = Tractor(0, 0f, 30f);
-		FieldTool seeder = Hitch(World.seeder, tractor);
-		Load(tractor, World.wheatSeed, 5);
-		SwitchOn(seeder);
-		Engine.RunFrames(2);
+		FieldTool seeder = SowWithFiveSeeds();
 		GameObject bale = Object.Instantiate(World.strawBale, new Vector3(3f, 0f, 28f), Quaternion.identity);
 		bale.GetComponent<Bale>().isActive = true;
 		Engine.RunSeconds(121f);
@@ -336,15 +339,11 @@ public class FieldTests : GameTest
 	public void SeederOutOfSeedsStopsAndTellsThePlayer()
 	{
 		StartNewGame();
-		Vehicle tractor = Tractor(0, 0f, 30f);
-		FieldTool seeder = Hitch(World.seeder, tractor);
-		Load(tractor, World.wheatSeed, 5);
-		SwitchOn(seeder);
-		Engine.RunFrames(2);
+		FieldTool seeder = SowWithFiveSeeds();
 		Assert.Empty(seeder.cargo);
 		Assert.False(seeder.isActive);
 		Assert.Equal(MGNotifications.NotificationTypes.NO_SEEDS, MGNotifications.GetInstance().notifications.Last().type);
-		Drive(tractor, 1f, 30f);
+		Drive((Vehicle)seeder.connectedParent, 1f, 30f);
 		Assert.Equal((sbyte)Plants.PlantTypes.NOTHING, Cell(1f, 30f).plantType);
 	}
 
