@@ -47,6 +47,7 @@ public static partial class World
 		wheatTrade = Asset<FarmProductUpgrade>("WheatTrade");
 		wheatTrade.inappKey = "WheatTrade";
 		wheatTrade.coinPrice = 1000;
+		store.Add(wheatTrade);
 
 		seedShop = Asset<FarmBuilding>("SeedShop");
 		seedShop.buildingName = "SeedShop";
@@ -95,6 +96,7 @@ public static partial class World
 			u.upgradeLevels[i].price = price * (i + 1);
 		}
 		Resources.Register("BuildingUpgrades/" + name, u);
+		store.Add(u);
 		return u;
 	}
 

@@ -56,6 +56,7 @@ public static partial class World
 			u.hasLevels = false;
 			u.coinPrice = 5000;
 			Resources.Register("BuildingUpgrades/" + name, u);
+			store.Add(u);
 		}
 	}
 

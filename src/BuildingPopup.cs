@@ -99,6 +99,7 @@ public class BuildingPopup : MonoBehaviour
 			}
 		}
 		ProductDealerBox.BoxType type = b.sellProducts.Length > 0 ? ProductDealerBox.BoxType.COIN_STORE : ProductDealerBox.BoxType.FARM;
+		genericBuy.gameObject.SetActive (true);
 		genericBuy.GeneratePopup (b, list, type);
 		genericSell.GeneratePopup (b, list, type);
 		genericSell.gameObject.SetActive (false);
@@ -137,6 +138,9 @@ public class BuildingPopup : MonoBehaviour
 	public void ClosePopup ()
 	{
 		GetComponent<Animator> ().SetBool ("Open", false);
+		// The closed panel's boxes stop listening until it opens again.
+		genericBuy.gameObject.SetActive (false);
+		genericSell.gameObject.SetActive (false);
 		EventsManager.GetInstance ().HideBuildingPopup (MgNetworkPlayer.GetInstance ());
 	}
 }

@@ -130,6 +130,12 @@ public class GameController : MonoBehaviour {
 		isGameActive = false;
 		GetDefault().RemoveSave();
 		GetDefault().Clear();
+		// The fields' autosave stops, and the bales go with the farm they lie on.
+		Fields.GetInstance().Clear();
+		foreach (Bale bale in FindObjectsOfType<Bale>()) {
+			Destroy(bale.gameObject);
+		}
+		Fields.GetInstance().bales.Clear();
 		EventsManager.GetInstance().GameEnded();
 		if (OnGameEnded != null) {
 			OnGameEnded();

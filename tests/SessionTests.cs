@@ -90,9 +90,11 @@ public class SessionTests : GameTest
 	}
 
 	[Fact]
-	public void DisconnectEndsTheSessionAndShowsTheMenu()
+	public void DisconnectEndsTheSessionTakesTheBalesAndShowsTheMenu()
 	{
 		StartNewGame();
+		Object.Instantiate(World.strawBale).GetComponent<Bale>().isActive = true;
+		Engine.RunFrame();
 		bool ended = false;
 		GameController.GameEnded onEnded = () => ended = true;
 		GameController.OnGameEnded += onEnded;
@@ -105,6 +107,9 @@ public class SessionTests : GameTest
 		Assert.False(GameController.getInstance().isGameActive);
 		Assert.False(NetworkServer.active);
 		Assert.True(GameObject.Find("MenuCanvas/MainPanel").activeSelf);
+		Engine.RunFrame();
+		Assert.Null(Object.FindObjectOfType<Bale>());
+		Assert.Empty(Fields.GetInstance().bales);
 	}
 
 	[Fact]
@@ -129,6 +134,7 @@ public class SessionTests : GameTest
 		GameSlots.GameSlot slot = StartNewGame();
 		MGPaymentSystem.getInstance().addCoins(-3000);
 		World.silo.GetProduct(World.wheat).amount = 1200;
+		World.wheatTrade.AddLevel();
 		GameController.getInstance().GetDefault().SaveGame();
 		GameController.getInstance().GetDefault().TransferSlotToCloud(slot.slotNumber, 7);
 		Assert.Contains(new GameSlots().currentCloudSlots, s => s.slotNumber == 7);
@@ -141,5 +147,6 @@ public class SessionTests : GameTest
 		Assert.Equal(7000, MGPaymentSystem.getInstance().getCoins());
 		Assert.Equal(1200, World.silo.GetProduct(World.wheat).amount);
 		Assert.Single(VehiclesManager.GetInstance().vehicles);
+		Assert.True(World.wheatTrade.IsActive());
 	}
 }

@@ -116,6 +116,8 @@ public class TradeTests : GameTest
 		Press(load.button);
 		Assert.Equal(2000, Carried(World.wheat));
 		Assert.Equal(0, Stock(World.silo, World.wheat));
+		BuildingPopup.GetInstance().ClosePopup();
+		Assert.False(load.isActiveAndEnabled);
 	}
 
 	[Fact]
