@@ -46,6 +46,15 @@ public static partial class World
 		ploughSeeder = ToolAsset(ToolPrefab<ToolSeederPlowing>("PloughSeeder", FarmEquipment.VehicleSlotType.BACK, 2000));
 		ToolSprayer spray = ToolPrefab<ToolSprayer>("Sprayer", FarmEquipment.VehicleSlotType.BACK, 2000);
 		spray.productToUse = fertilizer;
+		// The nozzles' spray, on while the sprayer works.
+		VehicleEffects.VehicleEffect nozzles = new VehicleEffects.VehicleEffect();
+		nozzles.effectType = VehicleEffects.VehicleEffectTypes.PARTICLES;
+		nozzles.action = activate;
+		nozzles.goObject = Child(spray.gameObject, "Spray");
+		nozzles.goObject.AddComponent<ParticleSystem>().enableEmission = false;
+		FieldTool sprayTool = spray.GetComponent<FieldTool>();
+		sprayTool.effectsScript = spray.gameObject.AddComponent<VehicleEffects>();
+		sprayTool.effectsScript.effects = new VehicleEffects.VehicleEffect[] { nozzles };
 		sprayer = ToolAsset(spray);
 		ToolHarvester cut = ToolPrefab<ToolHarvester>("Header", FarmEquipment.VehicleSlotType.FRONT_HARVESTER, 0);
 		cut.currentPlantTypes = new Plants.PlantTypes[] { Plants.PlantTypes.WHEAT, Plants.PlantTypes.CORN };

@@ -97,6 +97,8 @@ public class CarUserControl : NetworkBehaviour {
 		mIsAiControlled = true;
 		EnableAI(true);
 		vehicle.aiControler.StartAI();
+		EventsManager.GetInstance().EnableAi();
+		EventsManager.GetInstance().SetAi(true);
 	}
 
 	// Back-and-forth lanes one tool width apart over the field's collider, parallel to the side
@@ -139,6 +141,8 @@ public class CarUserControl : NetworkBehaviour {
 			vehicle.aiControler.StopAI();
 		}
 		EnableAI(false);
+		EventsManager.GetInstance().DisableAi();
+		EventsManager.GetInstance().SetAi(false);
 	}
 
 	public bool GetIsAiControlled() {

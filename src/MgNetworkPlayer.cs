@@ -169,8 +169,6 @@ public class MgNetworkPlayer : NetworkBehaviour {
 	}
 
 	public void SellVehicle(FarmVehicle v) {
-		MGPaymentSystem.getInstance().addCoins(v.sellPrice);
-		v.quantity--;
 		FarmEquipment sold = null;
 		foreach (FarmEquipment fe in VehiclesManager.GetInstance().allEquipment) {
 			if (fe.vehicleObject == v) {
@@ -181,11 +179,15 @@ public class MgNetworkPlayer : NetworkBehaviour {
 				}
 			}
 		}
-		if (sold != null) {
-			// At once, so that the save right after the sale leaves it out.
-			NetworkServer.UnSpawn(sold.gameObject);
-			DestroyImmediate(sold.gameObject);
+		// Only a vehicle of the model found and removed is paid for.
+		if (sold == null) {
+			return;
 		}
+		MGPaymentSystem.getInstance().addCoins(v.sellPrice);
+		v.quantity--;
+		// At once, so that the save right after the sale leaves it out.
+		NetworkServer.UnSpawn(sold.gameObject);
+		DestroyImmediate(sold.gameObject);
 		EventsManager.GetInstance().SellVehicle(v);
 	}
 

@@ -155,11 +155,14 @@ public class FieldTests : GameTest
 		PlantObject cell = Set(0f, 30f, Plants.PlantTypes.WHEAT, PlantStages.START, 6);
 		Vehicle tractor = Tractor(0, 0f, 30f);
 		FieldTool sprayer = Hitch(World.sprayer, tractor);
-		Load(tractor, World.fertilizer, 100);
+		Load(tractor, World.fertilizer, 5);
 		SwitchOn(sprayer);
+		Assert.True(sprayer.transform.Find("Spray").GetComponent<ParticleSystem>().enableEmission);
 		Engine.RunFrames(2);
+		// The last manure fertilizes the cell, and the spray stops.
 		Assert.True(cell.isFertilized);
-		Assert.Equal(95, sprayer.cargo[0].amount);
+		Assert.Equal(0, sprayer.cargo[0].amount);
+		Assert.False(sprayer.transform.Find("Spray").GetComponent<ParticleSystem>().enableEmission);
 		Engine.RunSeconds(121f);
 		Restart(slot.slotNumber);
 		Assert.True(Cell(0f, 30f).isFertilized);

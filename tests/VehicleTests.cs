@@ -357,6 +357,8 @@ public class VehicleTests : GameTest, System.IDisposable
 		Assert.Equal(10, Coins());
 		Assert.False(fieldTractor.isAIController);
 		Assert.True(Noticed(MGNotifications.NotificationTypes.AI_NOMONEY));
+		Assert.False(Object.FindObjectOfType<UIVehicleAI>().isOn);
+		Assert.False(Shown("Driving/AI/Button/Stop"));
 	}
 
 	[Fact]
@@ -431,6 +433,14 @@ public class VehicleTests : GameTest, System.IDisposable
 		Assert.Equal(1, World.pickupAsset.quantity);
 		Assert.Equal(2, VehiclesManager.GetInstance().vehicles.Count);
 		Assert.False(Open(dealer.sellConfirm));
+
+		// With none of the model left, a sale pays nothing.
+		for (int i = 0; i < 2; i++) {
+			box.Sell();
+			dealer.sellConfirm.Sell();
+		}
+		Assert.Equal(4000 + 2 * 6800, Coins());
+		Assert.Equal(0, World.pickupAsset.quantity);
 	}
 
 	[Fact]
