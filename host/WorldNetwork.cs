@@ -24,6 +24,7 @@ public static partial class World
 			tag.AddComponent<RectTransform>();
 			nameTagPrefab = tag.AddComponent<UIInGamePlayerName>();
 			nameTagPrefab.nameLabel = UIText(tag, "Name");
+			nameTagPrefab.nameLabel.text = "New Text";
 			nameTagPrefab.icon = Child(tag, "Icon").AddComponent<Image>();
 			Player player = playerPrefab.GetComponent<Player>();
 			player.playerNameLabel = nameTagPrefab;

@@ -240,6 +240,7 @@ public class MgNetworkManager : NetworkManager {
 		}
 
 		if (conn != null) {
+			GameController.getInstance().muliplayerGame = true;
 			foreach(FarmEquipment fe in VehiclesManager.GetInstance().allEquipment)
 			{
 				fe.UpdateSaveData();

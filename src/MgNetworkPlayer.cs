@@ -28,6 +28,7 @@ public class MgNetworkPlayer : NetworkBehaviour {
 	private static int kCmdCmdGetFuelFromBuilding;
 	private static int kCmdCmdSaveVehicles;
 	private static int kCmdCmdRequestFieldData;
+	private static int kCmdCmdSetPlayer;
 
 	// The local player's.
 	public static MgNetworkPlayer GetInstance() {
@@ -47,8 +48,8 @@ public class MgNetworkPlayer : NetworkBehaviour {
 
 	public override void OnStartLocalPlayer() {
 		_instance = this;
-		playerName = PlayerPrefs.GetString("PlayerName", "");
-		playerColor = PlayerPrefs.GetInt("PlayerColorNumber");
+		// SyncVars travel only from the server: the player's own name and colour go there by command.
+		CallCmdSetPlayer(PlayerPrefs.GetString("PlayerName", ""), PlayerPrefs.GetInt("PlayerColorNumber"));
 		if (isServer) {
 			_serverPlayerInstance = this;
 			if (Fields.GetInstance() != null) {
@@ -132,6 +133,21 @@ public class MgNetworkPlayer : NetworkBehaviour {
 		if (ni != null && ni.clientAuthorityOwner != null && ni.clientAuthorityOwner == connectionToClient) {
 			ni.RemoveClientAuthority(connectionToClient);
 		}
+	}
+
+	void CallCmdSetPlayer(string name, int color) {
+		if (!ClientActive("CmdSetPlayer")) return;
+		if (isServer) { CmdSetPlayer(name, color); return; }
+		NetworkWriter writer = CmdWriter(kCmdCmdSetPlayer);
+		writer.Write(name);
+		writer.WritePackedUInt32((uint)color);
+		SendCommandInternal(writer, 0, "CmdSetPlayer");
+	}
+
+	[Command]
+	public void CmdSetPlayer(string name, int color) {
+		playerName = name;
+		playerColor = color;
 	}
 
 	// Coins and trade
@@ -513,6 +529,10 @@ public class MgNetworkPlayer : NetworkBehaviour {
 		if (OnServer("CmdRequestFieldData")) ((MgNetworkPlayer)obj).CmdRequestFieldData();
 	}
 
+	protected static void InvokeCmdCmdSetPlayer(NetworkBehaviour obj, NetworkReader reader) {
+		if (OnServer("CmdSetPlayer")) ((MgNetworkPlayer)obj).CmdSetPlayer(reader.ReadString(), ReadInt(reader));
+	}
+
 	static MgNetworkPlayer() {
 		kCmdCmdEnterVehicle = 1829360125;
 		NetworkBehaviour.RegisterCommandDelegate(typeof(MgNetworkPlayer), kCmdCmdEnterVehicle, new NetworkBehaviour.CmdDelegate(InvokeCmdCmdEnterVehicle));
@@ -532,6 +552,8 @@ public class MgNetworkPlayer : NetworkBehaviour {
 		NetworkBehaviour.RegisterCommandDelegate(typeof(MgNetworkPlayer), kCmdCmdSaveVehicles, new NetworkBehaviour.CmdDelegate(InvokeCmdCmdSaveVehicles));
 		kCmdCmdRequestFieldData = 981734569;
 		NetworkBehaviour.RegisterCommandDelegate(typeof(MgNetworkPlayer), kCmdCmdRequestFieldData, new NetworkBehaviour.CmdDelegate(InvokeCmdCmdRequestFieldData));
+		kCmdCmdSetPlayer = 1573212048;
+		NetworkBehaviour.RegisterCommandDelegate(typeof(MgNetworkPlayer), kCmdCmdSetPlayer, new NetworkBehaviour.CmdDelegate(InvokeCmdCmdSetPlayer));
 		NetworkCRC.RegisterBehaviour("MgNetworkPlayer", 0);
 	}
 }

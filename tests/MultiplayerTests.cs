@@ -177,11 +177,10 @@ public class MultiplayerTests : GameTest
 		Assert.Equal("Anna", me.playerName);
 		Assert.Equal(2, me.playerColor);
 
-		// The host's own player reaches this client, then its name and colour (SyncVars).
+		// The host's own player reaches this client, then its name and colour (SyncVars, set by the host's command).
 		NetworkServer.ConnectRemote("Host-PC");
 		MgNetworkPlayer other = Object.FindObjectsOfType<MgNetworkPlayer>().First(p => !p.isLocalPlayer);
-		other.playerName = "Bert";
-		other.playerColor = 1;
+		other.CmdSetPlayer("Bert", 1);
 		other.transform.position = me.transform.position + new Vector3(0f, 0f, 10f);
 		Engine.RunFrame();
 		Player otherPlayer = other.GetComponent<Player>();
@@ -201,5 +200,33 @@ public class MultiplayerTests : GameTest
 		other.transform.position = me.transform.position + new Vector3(0f, 0f, -10f);
 		Engine.RunFrame();
 		Assert.False(tag.gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void HostSeesAnApprovedJoinersNameAndColourUntilTheyLeave()
+	{
+		StartNewGame();
+		NetworkConnection bob = NetworkServer.ConnectRemote("Bob-PC");
+		Panel().Approuved();
+		Engine.RunFrame();
+		MgNetworkPlayer joiner = Manager.PlayerObjects[1].GetComponent<MgNetworkPlayer>();
+		Transform cam = Camera.main.transform;
+		joiner.transform.position = cam.position + cam.forward * 12f - joiner.GetComponent<Player>().uiLabelPos.localPosition;
+		Engine.RunFrame();
+		UIInGamePlayerName tag = joiner.GetComponent<Player>().playerNameLabel;
+		Assert.True(tag.gameObject.activeSelf);
+		Assert.Equal("", tag.nameLabel.text);
+
+		// Bob's client sends its name and colour.
+		joiner.CmdSetPlayer("Bob", 3);
+		Engine.RunFrame();
+		Assert.Equal("BOB", tag.nameLabel.text);
+		Assert.Equal(FarmerColor.colors[3], tag.icon.color);
+		Assert.Contains(FarmerColor.colors[3], Object.FindObjectsOfType<MapIconPlayerColor>().Select(m => m.iconRenderer.material.GetColor("_TintColor")));
+
+		// The player goes at the frame's end, its tag at the next.
+		bob.Disconnect();
+		Engine.RunFrames(2);
+		Assert.True(tag == null);
 	}
 }
