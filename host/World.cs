@@ -192,9 +192,9 @@ public static partial class World
 		cow = Product<FarmAnimal>("Cow", "", 1000, 1);
 
 		silo = Building<FarmBuilding>("Silo", FarmBuilding.buildingTypes.SILO, 100000, wheat, corn);
-		barn = Building<FarmBuilding>("Barn", FarmBuilding.buildingTypes.STORE_HOUSE, 100000, wheatSeed, cornSeed, grassSeed, fertilizer, hay, straw, grass);
+		barn = Building<FarmBuilding>("Barn", FarmBuilding.buildingTypes.STORE_HOUSE, 100000, wheatSeed, cornSeed, grassSeed, fertilizer, hay, straw, grass, milk);
 		fuelTank = Building<FarmBuilding>("FuelTank", FarmBuilding.buildingTypes.FUEL_CONTAINER, 10000, fuel);
-		cowshed = Building<CowShedBuilding>("Cowshed", FarmBuilding.buildingTypes.COWSHED, 10000, cow, milk);
+		cowshed = Building<CowShedBuilding>("Cowshed", FarmBuilding.buildingTypes.COWSHED, 10000, cow);
 		Stock(silo, wheat, 2000);
 		Stock(barn, wheatSeed, 1000);
 		Stock(barn, fertilizer, 1000);
@@ -292,7 +292,7 @@ public static partial class World
 		controller.economy = gc.AddComponent<FarmEconomy>();
 		controller.delayedBuy = gc.AddComponent<DelayedBuy>();
 		controller.delayedSell = gc.AddComponent<DelayedSell>();
-		controller.events = new FarmEvent[] { Asset<FarmEvent>("NoEvent") };
+		controller.events = new FarmEvent[] { Asset<FarmEvent>("NoEvent"), wheatEvent };
 		controller.store = catalogue;
 		controller.buildingsList = Asset<BuildingList>("Buildings");
 		controller.buildingsList.buildings = buildings.ToArray();

@@ -109,6 +109,7 @@ public static partial class World
 		go.AddComponent<LayoutElement>();
 		T item = go.AddComponent<T>();
 		item.toggle = go.AddComponent<Toggle>();
+		item.toggle.onValueChanged.AddListener(on => item.StateChanged());
 		item.headerText = UIText(go, "Header");
 		item.descriptionText = UIText(go, "Description");
 		item.iconBackground = Child(go, "Background").AddComponent<Image>();
@@ -121,6 +122,7 @@ public static partial class World
 	{
 		MapItemField f = Row<MapItemField>("FieldRow");
 		f.buyButton = Child(f.gameObject, "Buy").AddComponent<Button>();
+		f.buyButton.onClick.AddListener(f.BuyField);
 		f.ownedField = Child(f.gameObject, "Owned");
 		f.fieldToBuy = Child(f.gameObject, "ToBuy");
 		f.ownedText = Child(f.gameObject, "OwnedText");
@@ -223,12 +225,15 @@ public static partial class World
 		LanguageSelectionUi languages = settings.AddComponent<LanguageSelectionUi>();
 		foreach (string code in new[] { "en", "pl", "de" }) {
 			GameObject b = Child(settings, code);
-			b.AddComponent<Button>();
-			b.AddComponent<LanguageSelectionButton>().languageSelectionUi = languages;
+			LanguageSelectionButton language = b.AddComponent<LanguageSelectionButton>();
+			language.languageSelectionUi = languages;
+			b.AddComponent<Button>().onClick.AddListener(language.ButtonPressed);
 		}
-		UIFriendsBox friends = settings.AddComponent<UIFriendsBox>();
+		// The friends' scores, a panel that opens on demand.
+		GameObject box = SceneChild(settings, "FriendsBox");
+		UIFriendsBox friends = box.AddComponent<UIFriendsBox>();
 		friends.friendPref = friendRow;
-		friends.friendsContect = Child(settings, "Friends").AddComponent<RectTransform>();
+		friends.friendsContect = Child(box, "Friends").AddComponent<RectTransform>();
 		settings.SetActive(true);
 
 		BuildMap(ui);

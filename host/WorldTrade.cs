@@ -37,7 +37,8 @@ public static partial class World
 		food.building = barn;
 		FarmAnimal.FarmProductProduce produce = new FarmAnimal.FarmProductProduce();
 		produce.product = milk;
-		produce.building = shed;
+		// The cowshed's capacity is its places; the milk is kept in the barn.
+		produce.building = barn;
 		produce.units = 10;
 		cow.consume = new FarmAnimal.FarmProductConsume[] { food };
 		cow.produce = new FarmAnimal.FarmProductProduce[] { produce };
@@ -155,7 +156,7 @@ public static partial class World
 		Trigger<GenericTrigger>("SiloTrigger", silo, new[] { wheat, corn }, new[] { wheat, corn });
 		GenericTrigger t = Trigger<GenericTrigger>("BarnTrigger", barn, new[] { hay }, new[] { wheatSeed, fertilizer });
 		t.isShowGetPanel = t.isShowPutPanel = false;
-		Trigger<GenericTrigger>("CowshedTrigger", cowshed, new FarmProduct[] { cow }, new FarmProduct[] { cow, milk });
+		Trigger<GenericTrigger>("CowshedTrigger", cowshed, new FarmProduct[] { cow }, new FarmProduct[] { cow });
 		Trigger<GenericTrigger>("SeedShopTrigger", seedShop, new FarmProduct[0], new FarmProduct[0]).isShop = true;
 		Trigger<SilosExternalTrigger>("GrainBuyerTrigger", null, new[] { wheat }, new FarmProduct[0]).sellPoint = grainBuyer;
 		Trigger<BarnTrigger>("OldBarnTrigger", barn, new FarmProduct[0], new FarmProduct[0]).products = new[] { wheatSeed };

@@ -323,6 +323,12 @@ public class UIControl : MonoBehaviour
 			}
 		}
 
+		foreach (FarmProduct gone in new List<FarmProduct> (items.Keys)) {
+			if (!prod_quants.ContainsKey (gone)) {
+				Destroy (items [gone].gameObject);
+				items.Remove (gone);
+			}
+		}
 		foreach (KeyValuePair<FarmProduct,float> pair in prod_quants) {
 			InventoryItem invItem = null;
 			if (!items.TryGetValue (pair.Key, out invItem)) {

@@ -11,6 +11,9 @@ public class UIFriendsBox : MonoBehaviour {
 
 	void OnEnable ()
 	{
+		if (!isLoaded) {
+			SocialManager.GetInstance ().LoadScores (FriendScoreLoaded);
+		}
 	}
 	void FriendScoreLoaded (bool success)
 	{

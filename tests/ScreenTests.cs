@@ -54,6 +54,10 @@ public class ScreenTests : GameTest
 		Engine.RunSeconds(90f);
 		Assert.Equal(198, tractor.currentFuel);
 		Assert.Equal(0.99f, ui.uFillFuel.image.fillAmount, 2);
+		// Cargo no longer carried loses its row.
+		tractor.RemoveCargo(World.corn.path, 100);
+		Engine.RunFrame();
+		Assert.Equal(new[] { "300kg" }, ui.invItemContainer.GetComponentsInChildren<InventoryItem>().Select(i => i.label.text));
 
 		MGNotifications.GetInstance().SendNotification(MGNotifications.NotificationTypes.LOW_FUEL);
 		Assert.Equal(MGNotifications.NotificationTypes.LOW_FUEL, MGNotifications.GetInstance().notifications.Last().type);
@@ -98,7 +102,10 @@ public class ScreenTests : GameTest
 		Assert.Equal(new[] { "TRACTOR", "100%", "300kg" }, Labels(vehicleRow));
 		MapItemField[] fields = rows.OfType<MapItemField>().ToArray();
 		Assert.Equal(Fields.GetInstance().fields.Length, fields.Length);
-		Assert.Equal(!fields[0].iconPoint.field.IsUnlocked, fields[0].buyButton.gameObject.activeSelf);
+		MapItemField forSale = fields.Single(f => !f.iconPoint.field.IsUnlocked);
+		Assert.True(forSale.buyButton.gameObject.activeSelf);
+		forSale.buyButton.onClick.Invoke();
+		Assert.Equal("Buy this field for 5000 coins?", World.choiceDialog.mainText.text);
 
 		Transform cam = map.renderTextureCam.transform;
 		MapDisplay display = Object.FindObjectOfType<MapDisplay>();
@@ -126,12 +133,10 @@ public class ScreenTests : GameTest
 		Assert.True(vehicleRow.iconPoint.container.activeSelf);
 
 		silo.toggle.isOn = true;
-		silo.StateChanged();
 		Assert.Equal(silo.iconPoint.transform.position.x, cam.position.x);
 		Assert.True(silo.iconPoint.markerActive.activeSelf);
 		MapItemPlayer me = map.itemsList.GetComponentInChildren<MapItemPlayer>();
 		me.toggle.isOn = true;
-		me.StateChanged();
 		Assert.False(silo.toggle.isOn);
 		Assert.Equal(tractor.transform.position.x, cam.position.x);
 
@@ -207,13 +212,13 @@ public class ScreenTests : GameTest
 		accordion.gameObject.SetActive(true);
 		Text barn = accordion.items[1].headerText;
 		try {
-			Find<LanguageSelectionButton>("pl").ButtonPressed();
+			Find<Button>("pl").onClick.Invoke();
 			Assert.Equal("STODOŁA", barn.text);
 			Assert.Equal("pl", PlayerPrefs.GetString("UserSelectedLanguage"));
 			Find<LanguageSelectionUi>("Settings").LanguageSelected("xx");
 			Assert.Equal("pl", PlayerPrefs.GetString("UserSelectedLanguage"));
 		} finally {
-			Find<LanguageSelectionButton>("en").ButtonPressed();
+			Find<Button>("en").onClick.Invoke();
 		}
 		Assert.Equal("BARN", barn.text);
 	}
@@ -277,10 +282,12 @@ public class ScreenTests : GameTest
 		SocialManager.FarmSocialScore mine = social.scoreList.Single(s => s.user.name == "Screens");
 		Assert.Equal(value, mine.value);
 
-		// The leaderboard's answer: nothing in src asks for it (UIFriendsBox.OnEnable is empty).
-		UIFriendsBox box = Object.FindObjectOfType<UIFriendsBox>();
-		box.SendMessage("FriendScoreLoaded", true);
-		UIFriendScore[] rows = box.friendsContect.GetComponentsInChildren<UIFriendScore>();
+		// The friends box asks the leaderboard once: one row a score, and no more when opened again.
+		GameObject box = GameObject.Find("Settings").transform.Find("FriendsBox").gameObject;
+		box.SetActive(true);
+		box.SetActive(false);
+		box.SetActive(true);
+		UIFriendScore[] rows = box.GetComponentsInChildren<UIFriendScore>();
 		Assert.Equal(social.scoreList.Count, rows.Length);
 		Assert.Contains(new[] { mine.rank.ToString(), "Screens", value.ToString() }, rows.Select(Labels));
 

@@ -125,10 +125,11 @@ public class TradeTests : GameTest
 	{
 		StartInTractor();
 		tractor.AddCargo(World.wheat, 2000);
-		Assert.Equal(200, World.grainBuyer.GetSellProduct(World.wheat).GetSellPrice());
+		int price = World.grainBuyer.GetSellProduct(World.wheat).GetSellPrice();
+		Assert.Equal(GameController.getInstance().currentEvent == World.wheatEvent ? 300 : 200, price);
 		Drive("GrainBuyerTrigger", 6f);
 		Assert.Equal(0, Carried(World.wheat));
-		Assert.Equal(10000 + 200 * 2000 / 1000, Coins());
+		Assert.Equal(10000 + price * 2000 / 1000, Coins());
 		Assert.Equal(Coins().ToString(), Object.FindObjectOfType<UICoinUpdate>().coinValue.text);
 	}
 
@@ -241,16 +242,29 @@ public class TradeTests : GameTest
 		Assert.Equal(15000, Coins());
 	}
 
+	// The night passes: the clock is put at dusk, then just before dawn.
+	static void NextMorning()
+	{
+		DayCycle cycle = DayCycle.GetInstance();
+		cycle.currentHour = cycle.nightStartHour;
+		Engine.RunFrame();
+		cycle.currentHour = cycle.dayStartHour - 0.0001f;
+		Engine.RunFrame();
+	}
+
 	[Fact]
 	public void EachMorningBringsNewPricesAndTheEventInTheNewspaper()
 	{
 		StartNewGame();
 		FarmSellPoint.FarmSellPointProduct wheat = World.grainBuyer.GetSellProduct(World.wheat);
-		Assert.Equal(400f, wheat.currentPrice);
-		GameController.getInstance().events = new FarmEvent[] { World.wheatEvent };
-		Engine.RunSeconds(DayCycle.GetInstance().dayDuration);
-		Assert.Same(World.wheatEvent, GameController.getInstance().currentEvent);
 		Assert.Equal(400f, wheat.lastPrice);
+		// The world's events: none, or the wheat price; mornings come until it does.
+		for (int day = 0; day < 50 && GameController.getInstance().currentEvent != World.wheatEvent; day++) {
+			float before = wheat.currentPrice;
+			NextMorning();
+			Assert.Equal(before, wheat.lastPrice);
+		}
+		Assert.Same(World.wheatEvent, GameController.getInstance().currentEvent);
 		Assert.InRange(wheat.currentPrice, 360f * 1.5f, 440f * 1.5f);
 		Assert.Equal(300, World.wheat.sellCoinPrice);
 
@@ -303,13 +317,15 @@ public class TradeTests : GameTest
 	public void CowsEatHayAndGiveMilkUntilTheFoodRunsOut()
 	{
 		StartNewGame();
+		// The cow places bought, the milk still has room in the barn.
+		World.cowPlaces.Buy();
 		World.cowshed.GetProduct(World.cow).amount = 3;
 		World.barn.GetProduct(World.hay).amount = 10;
 		Engine.RunSeconds(5f);
-		Assert.Equal(0, Stock(World.cowshed, World.milk));
+		Assert.Equal(0, Stock(World.barn, World.milk));
 		CowsWait(1);
 		Assert.Equal(7, Stock(World.barn, World.hay));
-		Assert.Equal(30, Stock(World.cowshed, World.milk));
+		Assert.Equal(30, Stock(World.barn, World.milk));
 		Assert.False(Noticed(MGNotifications.NotificationTypes.NO_FOOD));
 		CowsWait(3);
 		Assert.Equal(0, Stock(World.barn, World.hay));
@@ -317,15 +333,15 @@ public class TradeTests : GameTest
 	}
 
 	[Fact]
-	public void MilkStopsAtTheCowshedCapacityWithANotice()
+	public void MilkStopsWhenItsStoreIsFullWithANotice()
 	{
 		StartNewGame();
 		World.cowshed.GetProduct(World.cow).amount = 3;
 		World.barn.GetProduct(World.hay).amount = 100;
-		World.cowshed.GetProduct(World.milk).amount = World.cowshed.capacity - 5;
+		World.barn.GetProduct(World.milk).amount = World.barn.GetAvaiableCapacity() - 5;
 		Engine.RunSeconds(5f);
 		CowsWait(1);
-		Assert.Equal(World.cowshed.capacity, Stock(World.cowshed, World.milk));
+		Assert.Equal(0, World.barn.GetAvaiableCapacity());
 		Assert.True(Noticed(MGNotifications.NotificationTypes.SPACE_FULL));
 	}
 

@@ -34,6 +34,9 @@ public class SocialManager
         scoreList = list;
     }
 
+    // The friends' scores are asked for; the answer comes from the scores held here.
+    public void LoadScores(System.Action<bool> callback) { callback(true); }
+
     // The platform's leaderboard screen; headless it is only counted.
     public void ShowLeaderBoards() { leaderboardShows++; }
 }

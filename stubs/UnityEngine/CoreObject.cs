@@ -173,7 +173,8 @@ namespace UnityEngine
 
         static object CopyValue(object v, Dictionary<object, object> map, int depth)
         {
-            if (v == null || v is string || v is Delegate) return v;
+            if (v is Delegate d) return Rebound(d, map);
+            if (v == null || v is string) return v;
             if (v is Object uo) return map.TryGetValue(uo, out var m) ? m : uo;
             var t = v.GetType();
             if (t.IsPrimitive || t.IsEnum || depth > 8) return v;
@@ -197,6 +198,22 @@ namespace UnityEngine
                 return copy;
             }
             return v;
+        }
+
+        // A listener that the original holds calls the copy's own objects, as Unity remaps a prefab's persistent calls;
+        // a lambda's captured objects are remapped likewise.
+        static Delegate Rebound(Delegate d, Dictionary<object, object> map)
+        {
+            object target = d.Target;
+            if (d.GetInvocationList().Length != 1) return d;
+            if (target is Object uo) { if (!map.TryGetValue(uo, out target)) return d; }
+            else if (target != null && target.GetType().IsDefined(typeof(System.Runtime.CompilerServices.CompilerGeneratedAttribute), false))
+            {
+                target = RuntimeHelpers_GetUninitialized(target.GetType());
+                foreach (var f in InstanceFields(target.GetType())) f.SetValue(target, CopyValue(f.GetValue(d.Target), map, 9));
+            }
+            else return d;
+            return Delegate.CreateDelegate(d.GetType(), target, d.Method);
         }
     }
 
