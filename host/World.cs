@@ -362,6 +362,7 @@ public static partial class World
 		control.capacityQuantityContainer = control.capacityQuantity.gameObject;
 		control.loadAmount = UIText(control.capacity, "Load");
 		control.cargoButton = Child(control.capacity, "CargoButton").AddComponent<Button>();
+		control.cargoButton.onClick.AddListener(control.ToogleShowCargo);
 		control.invItemContainer = Child(control.capacity, "Items").AddComponent<RectTransform>();
 		control.heightContainer = control.invItemContainer;
 		control.anim = control.capacity.AddComponent<Animator>();

@@ -50,6 +50,8 @@ public class ScreenTests : GameTest
 		UIControl ui = UIControl.GetInstance();
 		Assert.True(ui.drivingContent.activeSelf);
 		Assert.Equal(new[] { "300kg", "100kg" }, ui.invItemContainer.GetComponentsInChildren<InventoryItem>().Select(i => i.label.text));
+		ui.cargoButton.onClick.Invoke();
+		Assert.True(ui.anim.GetBool("Open"));
 		ui.speedSlider.slider.value = 1f;
 		Engine.RunSeconds(90f);
 		Assert.Equal(198, tractor.currentFuel);
