@@ -94,6 +94,8 @@ public class GameController : MonoBehaviour {
 	public void StartGame(GameSlots.GameSlot slot) {
 		currentSlot = slot.slotNumber;
 		currentSlotObject = slot;
+		// A hosted game turns multiplayer when it takes in a joiner (MgNetworkManager).
+		muliplayerGame = false;
 		MGPaymentSystem.getInstance().slotNum = currentSlot;
 		FindMenu();
 		NetworkManager.singleton.StartHost();

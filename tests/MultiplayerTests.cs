@@ -108,6 +108,10 @@ public class MultiplayerTests : GameTest
 		Assert.True(GameObject.Find("MenuCanvas/MainPanel").activeSelf);
 		Assert.True(join.icon.enabled);
 		Assert.False(join.loadingIcon.enabled);
+
+		// A game hosted next is not multiplayer until someone joins it.
+		StartNewGame();
+		Assert.False(GameController.getInstance().muliplayerGame);
 	}
 
 	[Fact]
