@@ -82,6 +82,8 @@ public class Field : NetworkBehaviour {
 	}
 	
 	private void SetUpCullingGroup () {
+		// A client's group outlives its game (the game's end reaches the server's fields only).
+		DisableGroup();
 		group = new CullingGroup();
 		float x = Mathf.Ceil(fieldCollider.bounds.size.x);
 		float z = Mathf.Ceil(fieldCollider.bounds.size.z);

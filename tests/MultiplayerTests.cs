@@ -112,6 +112,11 @@ public class MultiplayerTests : GameTest
 		// A game hosted next is not multiplayer until someone joins it.
 		StartNewGame();
 		Assert.False(GameController.getInstance().muliplayerGame);
+		// Once it is left too, the menu's graphics setting still reaches the fields.
+		GameController.getInstance().Disconnect(true);
+		Engine.RunFrame();
+		GameSettings.GetInstance().SetGraphicsQuality(0);
+		Assert.Equal(new[] { 20f }, Fields.GetInstance().GetLODDistances());
 	}
 
 	[Fact]
