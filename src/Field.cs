@@ -354,13 +354,13 @@ public class Field : NetworkBehaviour {
 		for (int i = 0; i < plantData.Length; i++)
 		{
 			convert[plantData[i].index]  = plantData[i].quantity;
-			convert[plantData[i].index]  = convert[i] << 4;
+			convert[plantData[i].index]  = convert[plantData[i].index] << 4;
 			convert[plantData[i].index]  += plantData[i].plantType;
-			convert[plantData[i].index]  = convert[i] << 4;
+			convert[plantData[i].index]  = convert[plantData[i].index] << 4;
 			convert[plantData[i].index]  += plantData[i].plantStage;
-			convert[plantData[i].index]  = convert[i] << 1;
+			convert[plantData[i].index]  = convert[plantData[i].index] << 1;
 			convert[plantData[i].index]  += plantData[i].isFertilized ? 1 : 0;
-			convert[plantData[i].index]  = convert[i] << 1;
+			convert[plantData[i].index]  = convert[plantData[i].index] << 1;
 			time[plantData[i].index] = plantData[i].plantTime;
 		}
 		int byteSize = 200;
