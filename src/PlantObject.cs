@@ -256,9 +256,12 @@ public class PlantObject
 
     public void RpcFertilizePlant()
     {
-        isFertilized = true;
-        Draw(Plants.GetInstance().fertilizeBrush);
-        currentField.needUpdate = true;
+        if (currentField != null)
+        {
+            isFertilized = true;
+            Draw(Plants.GetInstance().fertilizeBrush);
+            currentField.needUpdate = true;
+        }
     }
 
     public Plants.PlantTypes GetPlantType()
