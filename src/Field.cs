@@ -470,11 +470,13 @@ public class Field : NetworkBehaviour {
 		if (IsUnlocked)
 		{
 			try{
+				Texture2D image = new Texture2D(texture.width, texture.height, TextureFormat.ARGB32, false);
 				RenderTexture.active = texture;
-				ctrlTexture.ReadPixels(
+				image.ReadPixels(
 					new Rect(0,0,texture.width, texture.height), 0, 0);
 				RenderTexture.active = null;
-				byte[] buffer = ctrlTexture.EncodeToPNG();
+				byte[] buffer = image.EncodeToPNG();
+				Destroy(image);
 				string fileName = Application.persistentDataPath + "/field_image_" + index + "_" + GameController.getInstance().currentSlot.ToString() + ".mg";
 				MGFile.SaveBytes(buffer, fileName);
 				return buffer;

@@ -282,6 +282,10 @@ public class FieldTests : GameTest
 		Assert.True(System.IO.File.Exists(dir + "field_image_0_" + slot.slotNumber + ".mg"));
 		byte[] ground = Ground();
 		Assert.NotEqual(bare, ground);
+		// Saved and left for the menu: a new slot's ground starts bare.
+		UIControl.GetInstance().GoToMenu();
+		StartNewGame();
+		Assert.Equal(bare, Ground());
 
 		Restart(slot.slotNumber);
 		PlantObject cell = Cell(0f, 30f);
