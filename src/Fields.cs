@@ -298,6 +298,7 @@ public class Fields : MonoBehaviour {
 					it.plantStage = field.defaultStage;
 					it.plantTime = 0;
 					it.quantity = field.defaultQuantity;
+					it.isFertilized = false;
 					it.currentField = field;
 				}
 			}

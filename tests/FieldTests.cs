@@ -164,6 +164,10 @@ public class FieldTests : GameTest
 		Assert.Equal(0, sprayer.cargo[0].amount);
 		Assert.False(sprayer.transform.Find("Spray").GetComponent<ParticleSystem>().enableEmission);
 		Engine.RunSeconds(121f);
+		// Left for the menu: a new slot's field is not fertilized.
+		UIControl.GetInstance().GoToMenu();
+		StartNewGame();
+		Assert.False(Cell(0f, 30f).isFertilized);
 		Restart(slot.slotNumber);
 		Assert.True(Cell(0f, 30f).isFertilized);
 	}
