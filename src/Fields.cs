@@ -177,13 +177,12 @@ public class Fields : MonoBehaviour {
 		{
 			if (field.needUpdate)
 			{
-				field.needUpdate = false;
 				Save(field);
+				field.needUpdate = false;
 			}
 			if (field.needTextureUpdate)
 			{
-				field.needTextureUpdate = false;
-				field.SaveTexure();
+				field.needTextureUpdate = field.SaveTexure() == null;
 			}
 		}
 	}
