@@ -148,7 +148,7 @@ public class PlantObject
             {
                 quantity += this.quantity;
             }
-            this.quantity = (byte)quantity;
+            this.quantity = (byte)Mathf.Min(quantity, byte.MaxValue);
             if (plantType == 4)
             {
                 this.plantStage = plantStage;
