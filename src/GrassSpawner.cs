@@ -88,6 +88,8 @@ public class GrassSpawner : MonoBehaviour
                 PoolManager.GetInstance().DestroyGrass(grassArray[i]);
             }
         }
+        grassArray = null;
+        count = 0;
     }
 	
 	void RevealGrass()
