@@ -430,6 +430,10 @@ public class Field : NetworkBehaviour {
 		Texture2D te=new Texture2D(texture.width, texture.height, TextureFormat.ARGB32, false);
 		te.LoadImage(buffer);
 		Graphics.Blit(te,texture);
+		if (debugTexture != null)
+		{
+			Destroy(debugTexture);
+		}
 		debugTexture = te;
 	}
 	
