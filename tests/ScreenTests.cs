@@ -178,6 +178,10 @@ public class ScreenTests : GameTest
 		Assert.Equal(Color.red, barn.mapPoint.GetComponent<Image>().color);
 		accordion.gameObject.SetActive(false);
 		Assert.True(tractor.isActive);
+		// Reopened, the same place opens again.
+		accordion.gameObject.SetActive(true);
+		barn.mapPoint.GetComponent<Button>().onClick.Invoke();
+		Assert.Equal(accordion.activeBgColor, barn.header.GetComponent<Image>().color);
 	}
 
 	[Fact]
