@@ -10,10 +10,16 @@ public class UIArrowsSteering : MonoBehaviour, IPointerDownHandler, IPointerUpHa
 {
     public UIArrowsSteering.ButtonType type;
     public float input;
+    private float startInput;
     private bool pDown;
 
     public UIArrowsSteering()
     {
+    }
+
+    private void Awake()
+    {
+        this.startInput = this.input;
     }
 
     public void OnPointerDown(PointerEventData eventData)
@@ -39,8 +45,10 @@ public class UIArrowsSteering : MonoBehaviour, IPointerDownHandler, IPointerUpHa
 
     public void OnPointerUp(PointerEventData eventData)
     {
-        // Release zeroes the axis but leaves input at its last value.
+        // Release zeroes the axis and sets input back to its starting value, so the next press
+        // ramps up again.
         this.pDown = false;
+        this.input = this.startInput;
         switch (this.type)
         {
             case UIArrowsSteering.ButtonType.ARROW_LEFT:

@@ -162,6 +162,11 @@ public class VehicleTests : GameTest, System.IDisposable
 		Engine.RunFrame();
 		Assert.Equal(0f, car.throttleInput);
 		Assert.Equal(0f, car.steerInput);
+		// Pressed again, the throttle ramps up again from the start.
+		throttle.OnPointerDown(new PointerEventData(null));
+		Engine.RunFrame();
+		Assert.True(car.throttleInput < 0.5f);
+		throttle.OnPointerUp(new PointerEventData(null));
 
 		GameSettings.GetInstance().SetSteeringType((int)GameSteeringType.SteeringType.SLIDERS);
 		Assert.True(Shown("Driving/DrivingType/Sliders"));
