@@ -674,7 +674,7 @@ public class Player : NetworkBehaviour {
 			SetLayerMask ("Player");
 		}
 		driverHands.SetActive (false);
-		if (currentVehicle.steeringWheel != null) {
+		if (currentVehicle != null && currentVehicle.steeringWheel != null) {
 			currentVehicle.steeringWheel.SetActive (true);
 		}
 		inVehicle = false;
@@ -684,7 +684,9 @@ public class Player : NetworkBehaviour {
         playerAnimator.SetBool("inTruck", false);
         playerAnimator.SetBool("inPickup", false);
 
-		currentVehicle.GetComponent<CarUserControl>().SetAssistantModelVisibility(activeVehicle.GetComponent<CarUserControl>().GetIsAiControlled(),true);
+		if (currentVehicle != null) {
+			currentVehicle.GetComponent<CarUserControl>().SetAssistantModelVisibility(activeVehicle.GetComponent<CarUserControl>().GetIsAiControlled(),true);
+		}
         if (currentVehicle != null) {
             Vector3 exitpoint = currentVehicle.exitPoint.position - currentVehicle.transform.right * currentVehicle.exitCheckDistance + gameObject.transform.up;
            if (Physics.CheckCapsule(exitpoint + _ctrl.height/2 * Vector3.up, exitpoint - _ctrl.height/2 * Vector3.up, _ctrl.radius, mask, QueryTriggerInteraction.Ignore)) {
