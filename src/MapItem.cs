@@ -67,7 +67,7 @@ public class MapItem : MonoBehaviour
         }
         if (iconPoint.mapPointDescription != String.Empty)
         {
-            headerText.text = iconPoint.mapPointDescription.ToUpper();
+            descriptionText.text = iconPoint.mapPointDescription.ToUpper();
         }
         if (iconPoint.mapPointIconAtlasName != String.Empty && iconPoint.mapPointIconName != String.Empty)
         {

@@ -91,6 +91,8 @@ public class ScreenTests : GameTest
 		EnterTractor();
 		TutorialUI.GetInstance().Close();
 		TutorialUI.GetInstance().Close();
+		MapIconPoint fieldPoint = Object.FindObjectsOfType<MapIconPoint>().First(p => p.field != null);
+		fieldPoint.mapPointDescription = "By the road";
 		UIMap map = Object.FindObjectOfType<UIMap>();
 		map.OpenCloseMap();
 		Assert.True(map.normalMap.gameObject.activeSelf);
@@ -104,6 +106,8 @@ public class ScreenTests : GameTest
 		Assert.Equal(new[] { "TRACTOR", "100%", "300kg" }, Labels(vehicleRow));
 		MapItemField[] fields = rows.OfType<MapItemField>().ToArray();
 		Assert.Equal(Fields.GetInstance().fields.Length, fields.Length);
+		MapItemField described = fields.Single(f => f.iconPoint == fieldPoint);
+		Assert.Equal(new[] { fieldPoint.mapPointName.ToUpper(), "BY THE ROAD" }, new[] { described.headerText.text, described.descriptionText.text });
 		MapItemField forSale = fields.Single(f => !f.iconPoint.field.IsUnlocked);
 		Assert.True(forSale.buyButton.gameObject.activeSelf);
 		forSale.buyButton.onClick.Invoke();
