@@ -52,7 +52,7 @@ public class MapDisplay : MonoBehaviour, IPointerDownHandler, IPointerClickHandl
         float WidthScaleFactor = transform.rect.width / renderTexture.width;
         float heigthScaleFactor = transform.rect.height / renderTexture.height;
 
-        return new Vector2(x / WidthScaleFactor, y / WidthScaleFactor);
+        return new Vector2(x / WidthScaleFactor, y / heigthScaleFactor);
     }
 
     public void OnDrag(PointerEventData data)
