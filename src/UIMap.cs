@@ -240,7 +240,7 @@ public class UIMap : MonoBehaviour
                 Transform mapItemT = p.GetComponent<Transform>();
                 if (mapItemT != null)
                 {
-                    mapItemT.localScale = new Vector3(30, 30, 30);
+                    mapItemT.localScale = new Vector3(height2, height2, height2);
                 }
             }
         }
@@ -249,7 +249,7 @@ public class UIMap : MonoBehaviour
 
         // Player markers get the same scale as icons.
         for (int a = 0; a < players.Count; a++) {
-            players[a].mark.transform.localScale = new Vector3(30, 30, 30);
+            players[a].mark.transform.localScale = new Vector3(height2, height2, height2);
         }
 
         if (Player.GetInstance() != null)
@@ -355,7 +355,7 @@ public class UIMap : MonoBehaviour
                 Transform mapItemT = p.GetComponent<Transform>();
                 if (mapItemT != null)
                 {
-                    mapItemT.localScale = new Vector3(30, 30, 30);
+                    mapItemT.localScale = new Vector3(height2, height2, height2);
                 }
             }
         }
@@ -363,7 +363,7 @@ public class UIMap : MonoBehaviour
 
 
         for (int a = 0; a < players.Count; a++) {
-            players[a].mark.transform.localScale = new Vector3(30, 30, 30);
+            players[a].mark.transform.localScale = new Vector3(height2, height2, height2);
         }
     }
 
@@ -629,7 +629,7 @@ public class UIMap : MonoBehaviour
                 Destroy(players[a].mark);
                 players.RemoveAt(a);
                 a--;
-                break;
+                continue;
             }
 
             // Markers sit at playerMapHeight, just under the camera at mapCameraHeight. They are
