@@ -46,13 +46,15 @@ public class UICameraOrbit : MonoBehaviour, IPointerDownHandler, IDragHandler, I
     public void OnPointerDown(PointerEventData eventData)
     {
         // Pauses CameraFollow while the finger is down so that it does not override the drag.
-        this.cf.isActive = false;
+        if ((Object) this.cf != (Object) null)
+            this.cf.isActive = false;
         this.isPointerDown = true;
     }
 
     public void OnPointerUp(PointerEventData eventData)
     {
-        this.cf.isActive = true;
+        if ((Object) this.cf != (Object) null)
+            this.cf.isActive = true;
         this.isPointerDown = false;
     }
 
