@@ -39,7 +39,7 @@ public class MapItemVehicle : MapItem
 
     private void OnEnable()
     {
-        if (iconPoint != null)
+        if (iconPoint != null && iconPoint.vehicle != null)
         {
             FarmEquipment vehicle = iconPoint.vehicle;
             if (vehicle.connectedParent == null)
