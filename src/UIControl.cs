@@ -298,6 +298,7 @@ public class UIControl : MonoBehaviour
 			if (prod_quants.Count > 1) {
 				capacityQuantity.text = prod_quants.Count.ToString ();
 				capacityQuantityContainer.SetActive (true);
+				capacityImage.gameObject.SetActive (true);
 				capacityImage.sprite = capacityImageCartons;
 				loadAmount.gameObject.SetActive (false);
 				goDownButton.SetActive (true);
