@@ -60,6 +60,8 @@ public class MapAccordion : MonoBehaviour
             item.headerText.color = inactiveTextColor;
             item.isActive = false;
             item.icon.color = inactiveBgColor;
+            LeanTween.cancel(item.mapPoint);
+            item.mapPoint.transform.localScale = Vector3.one;
             item.mapPoint.GetComponent<Image>().color = inactiveTextColor;
         }
 

@@ -56,4 +56,5 @@ public static class LeanTween
     }
 
     public static bool isTweening(GameObject go) { return tweens.Exists(t => t.target == go && t.running); }
+    public static void cancel(GameObject go) { tweens.RemoveAll(t => t.target == go); }
 }
