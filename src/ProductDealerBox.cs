@@ -149,8 +149,11 @@ public class ProductDealerBox : MonoBehaviour
 			}
 			else
 			{
-				unloadButton.SetActive(false);
-				loadButton.SetActive(false);
+				if ((bool)unloadButton && (bool)loadButton)
+				{
+					unloadButton.SetActive(false);
+					loadButton.SetActive(false);
+				}
 				buyButton.SetActive(false);
 				sellButton.SetActive(false);
 			}

@@ -152,7 +152,7 @@ public class ProductDealerBoxBuy : MonoBehaviour {
 
     void VehCapChang(FarmEquipment fq)
     {
-		if (fq == Player.GetInstance().GetActiveVehicle() || Player.GetInstance().GetActiveVehicle().connectedChildren.Contains(fq))
+		if (fq == Player.GetInstance().GetActiveVehicle() || Player.GetInstance().GetActiveVehicle() != null && Player.GetInstance().GetActiveVehicle().connectedChildren.Contains(fq))
         {
             CapChang();
         }
@@ -195,6 +195,10 @@ public class ProductDealerBoxBuy : MonoBehaviour {
 
 	private int GetVehicleCapacity()
     {
+		if (Player.GetInstance().GetActiveVehicle() == null)
+		{
+			return 0;
+		}
 		if (Player.GetInstance().GetActiveVehicle().CanPickup(this.product))
         {
 			return Player.GetInstance().GetActiveVehicle().GetCurrentCapacity();

@@ -110,7 +110,7 @@ public class ProductDealerBoxSell : MonoBehaviour
 
     private void VehCapChang(FarmEquipment fq)
     {
-        if (fq == Player.GetInstance().GetActiveVehicle() || Player.GetInstance().GetActiveVehicle().connectedChildren.Contains(fq))
+        if (fq == Player.GetInstance().GetActiveVehicle() || Player.GetInstance().GetActiveVehicle() != null && Player.GetInstance().GetActiveVehicle().connectedChildren.Contains(fq))
         {
             if (!Player.GetInstance().GetActiveVehicle().HasCargo(product.path))
             {

@@ -121,6 +121,24 @@ public class TradeTests : GameTest
 	}
 
 	[Fact]
+	public void OnFootTheBuildingButtonOpensThePopupWithNothingToLoad()
+	{
+		StartInTractor();
+		tractor.AddCargo(World.wheat, 500);
+		Drive("SiloTrigger", 0.5f);
+		BuildingPopup popup = BuildingPopup.GetInstance();
+		popup.ClosePopup();
+		Press(UIControl.GetInstance().transform.Find("Driving/ExitButton/Body").gameObject);
+		Press(popup.buildingButton);
+		ProductDealerBoxBuy load = Box<ProductDealerBoxBuy>(popup.genericBuy, null, World.wheat);
+		Assert.Equal(0, load.q);
+		Assert.False(load.button.activeSelf);
+		// The tractor's load changes while the popup is open.
+		tractor.AddCargo(World.wheat, 100);
+		Assert.Equal(0, load.q);
+	}
+
+	[Fact]
 	public void CropsSellAtTheGrainBuyerAtItsPrice()
 	{
 		StartInTractor();
