@@ -213,10 +213,10 @@ public class ProductDealerBoxBuy : MonoBehaviour {
 		if (plus.GetComponent<Button> ().interactable) {
 			if (boxType != ProductDealerBox.BoxType.COIN_STORE) {
 				int check = Mathf.Min (interval * speed, buildingProduct.amount - q);
-				check = Mathf.Min (check, GetVehicleCapacity() - q);
+				check = Mathf.Min (check, GetVehicleCapacity() / product.weight - q);
 				this.q += check;
 			} else {
-				int check = Mathf.Min (product.unit_pack * speed, GetVehicleCapacity () - q);
+				int check = Mathf.Min (product.unit_pack * speed, GetVehicleCapacity () / product.weight - q);
                 check = Mathf.Min(check, MGPaymentSystem.getInstance().getCoins() * product.unit_pack / product.coinPrice - q);
                 this.q += check;
 			}
@@ -237,7 +237,7 @@ public class ProductDealerBoxBuy : MonoBehaviour {
 		if (Player.GetInstance ().GetActiveVehicle () != null) {
 			// Adjust to capacity
 			int qn = q;
-			if (((qn / product.unit_pack) * product.weight) > GetVehicleCapacity()) {
+			if (qn * product.weight > GetVehicleCapacity()) {
 				qn = Mathf.FloorToInt(GetVehicleCapacity() / product.weight);
 			}
 

@@ -212,7 +212,7 @@ public class ProductDealerBoxSell : MonoBehaviour
             int val = Mathf.Min(interval * speed, tmpProdOwner.cargo[tmpProdIndex].amount - q);
             if (boxType == ProductDealerBox.BoxType.FARM)
             {
-                val = Mathf.Min(val, building.GetAvaiableCapacity() - q);
+                val = Mathf.Min(val, building.GetAvaiableCapacity() / product.weight - q);
             }
 
             q += val;

@@ -4,9 +4,23 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-public class TradeTests : GameTest
+public class TradeTests : GameTest, System.IDisposable
 {
 	Vehicle tractor;
+	System.Action undo = () => { };
+
+	// The assets outlive a test's world: what a test changes in them is put back after it.
+	void Change(System.Action change, System.Action back)
+	{
+		change();
+		undo += back;
+	}
+
+	void System.IDisposable.Dispose()
+	{
+		undo();
+		Dispose();
+	}
 
 	// A new game with the player in the tractor.
 	void StartInTractor()
@@ -64,6 +78,15 @@ public class TradeTests : GameTest
 	{
 		button.GetComponent<Button>().onClick.Invoke();
 		Engine.RunFrame();
+	}
+
+	// A plus or minus button held down, then let go: the release is a click too.
+	static void Hold(System.Action down, System.Action up, Button button, float seconds)
+	{
+		down();
+		Engine.RunSeconds(seconds);
+		up();
+		button.onClick.Invoke();
 	}
 
 	static bool Noticed(MGNotifications.NotificationTypes type)
@@ -172,6 +195,19 @@ public class TradeTests : GameTest
 		Assert.Equal(3333, Carried(World.wheatSeed));
 		Assert.Equal(1, Coins());
 		Assert.True(File.Exists(Path.Combine(dataPath, "vehicles_1.mg")));
+	}
+
+	[Fact]
+	public void HoldingPlusAtTheShopStopsAtWhatTheVehicleCarries()
+	{
+		Change(() => World.wheatSeed.weight = 2, () => World.wheatSeed.weight = 1);
+		StartInTractor();
+		OpenShop();
+		ProductDealerBoxBuy buy = Box<ProductDealerBoxBuy>(BuildingPopup.GetInstance().genericBuy, null, World.wheatSeed);
+		Assert.Equal(2500, buy.q);
+		Hold(buy.DecreaseDown, buy.DecreaseUp, buy.minus, 2f);
+		Hold(buy.IncreaseDown, buy.IncreaseUp, buy.plus, 3f);
+		Assert.Equal(2500, buy.q);
 	}
 
 	[Fact]
@@ -411,6 +447,22 @@ public class TradeTests : GameTest
 		Press(Box<ProductDealerBoxSell>(null, BuildingPopup.GetInstance().genericSell, World.wheat).button);
 		Assert.Equal(100000, Stock(World.silo, World.wheat));
 		Assert.Equal(400, Carried(World.wheat));
+	}
+
+	[Fact]
+	public void HoldingPlusOnAnUnloadRowStopsAtTheRoomLeft()
+	{
+		Change(() => World.wheat.weight = 2, () => World.wheat.weight = 1);
+		StartInTractor();
+		// The silo has room for 200 of weight: 100 units of wheat.
+		World.silo.GetProduct(World.wheat).amount = 49900;
+		tractor.AddCargo(World.wheat, 500);
+		Drive("SiloTrigger", 0.5f);
+		ProductDealerBoxSell unload = Box<ProductDealerBoxSell>(null, BuildingPopup.GetInstance().genericSell, World.wheat);
+		Assert.Equal(100, unload.q);
+		Hold(unload.DecreaseDown, unload.DecreaseUp, unload.minus, 2f);
+		Hold(unload.IncreaseDown, unload.IncreaseUp, unload.plus, 3f);
+		Assert.Equal(100, unload.q);
 	}
 
 	[Fact]
