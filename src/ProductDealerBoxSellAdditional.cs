@@ -128,6 +128,7 @@ public class ProductDealerBoxSellAdditional : MonoBehaviour
         CheckBuildingCapacity();
         if (amount > 0)
         {
+            buyNum = amount / product.unit_pack * product.unit_pack;
             MgNetworkPlayer.GetInstance().BuyItem(product, Mathf.CeilToInt((float)(amount / product.unit_pack)) * -1, -1, 0.5f);
         }
     }
@@ -173,7 +174,7 @@ public class ProductDealerBoxSellAdditional : MonoBehaviour
             {
                 return;
             }
-            MgNetworkPlayer.GetInstance().CallCmdAddProductToBuilding(buildingIndex, productIndex, Mathf.CeilToInt(amount) * -1);
+            MgNetworkPlayer.GetInstance().CallCmdAddProductToBuilding(buildingIndex, productIndex, Mathf.CeilToInt(buyNum) * -1);
             amount = 0;
             EventsManager.GetInstance().BuildingCapacityChanged(building);
         }

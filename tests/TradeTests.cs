@@ -255,6 +255,22 @@ public class TradeTests : GameTest, System.IDisposable
 	}
 
 	[Fact]
+	public void TheFarmSellsWholePacksAndKeepsTheRest()
+	{
+		Change(() => World.wheat.unit_pack = 1000, () => World.wheat.unit_pack = 1);
+		StartNewGame();
+		World.silo.GetProduct(World.wheat).amount = 2500;
+		GameObject panel = BuildingPopup.GetInstance().transform.Find("SellAdditional").gameObject;
+		panel.SetActive(true);
+		ProductDealerBoxSellAdditional sell = panel.GetComponentInChildren<ProductDealerBoxSellAdditional>();
+		sell.upgradeButton.onClick.Invoke();
+		Assert.Equal(2500, sell.amount);
+		Press(sell.button);
+		Assert.Equal(500, Stock(World.silo, World.wheat));
+		Assert.Equal(9000 + 2 * 400 / 2, Coins());
+	}
+
+	[Fact]
 	public void MapPointSellsNowOrPaysWhenTheDelayIsDueAndDeliveriesReachTheBuilding()
 	{
 		StartInTractor();
