@@ -72,7 +72,7 @@ public class VehicleTrigger : BuildingTrigger {
 			// The step size is fixed from the starting load. For example, 500 units gives 100, so
 			// each 0.1 s step moves ceil(100 * 0.1) = 10 units, which empties the load in about 5
 			// s.
-			int removeAmount = Mathf.FloorToInt(cargoProduct.amount/5f);
+			int removeAmount = Mathf.Max(1, Mathf.FloorToInt(cargoProduct.amount/5f));
 			
 			if(putAction) {
 				int removeAmountInterval = Mathf.FloorToInt(removeAmount * Time.deltaTime);
@@ -87,7 +87,7 @@ public class VehicleTrigger : BuildingTrigger {
 				float time = Time.deltaTime;
 				int removeAmountInterval = Mathf.CeilToInt(removeAmount * 0.1f);
 				// Capacity is measured in weight: units times the product's weight.
-				if(cargoProduct.amount > removeAmountInterval && equipment.GetCurrentCapacity() > (removeAmountInterval * cargoProduct.farmProduct.weight)){
+				if(cargoProduct.amount >= removeAmountInterval && equipment.GetCurrentCapacity() > (removeAmountInterval * cargoProduct.farmProduct.weight)){
 					int removedAmount = _currentVehicle.RemoveCargo(_currentProduct.path,removeAmountInterval);
 					if(removedAmount == 0){
 						if(putAction){
@@ -117,7 +117,7 @@ public class VehicleTrigger : BuildingTrigger {
 								
 							}
 							if(!GameController.getInstance().muliplayerGame ||  MgNetworkPlayer.GetInstance().isServer){
-								equipment.AddCargo(_currentProduct,tmpAmount);	
+								equipment.AddCargo(_currentProduct,removedAmount);	
 							}
 						} 
 						if(putAction){

@@ -429,6 +429,12 @@ public class TradeTests : GameTest, System.IDisposable
 		Engine.RunSeconds(8f);
 		Assert.True(trailer.GetCargo(World.wheatSeed.path).isNull);
 		Assert.Equal(500, seeder.GetCargo(World.wheatSeed.path).amount);
+		// A last kilo of seed goes over too.
+		Touch(trailer, seeder.transform.Find("FillTrigger").GetComponent<Collider>(), "OnTriggerExit");
+		trailer.AddCargo(World.wheatSeed, 1);
+		Touch(trailer, seeder.transform.Find("FillTrigger").GetComponent<Collider>(), "OnTriggerEnter");
+		Engine.RunSeconds(1f);
+		Assert.Equal(501, seeder.GetCargo(World.wheatSeed.path).amount);
 
 		tractor.AddCargo(World.wheat, 20);
 		int global = World.wheat.amount;
