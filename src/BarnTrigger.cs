@@ -19,6 +19,7 @@ public class BarnTrigger : BuildingTrigger
 	public override void TriggerEnter (Vehicle currentVehicle)
 	{
 		_currentVehicle = currentVehicle;
+		_currentProduct = null;
 
 		var unloadProducts=ShowUnload();
 

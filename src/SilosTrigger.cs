@@ -17,6 +17,7 @@ public class SilosTrigger : BuildingTrigger {
 	public override void TriggerEnter (Vehicle currentVehicle)
 	{
 		_currentVehicle = currentVehicle;
+		_currentProduct = default(CargoProduct);
 		foreach (FarmProduct p in products) {
 			if(_currentVehicle.HasCargo(p.path,true)){
 				_currentProduct = _currentVehicle.GetCargo(p.path);

@@ -449,6 +449,35 @@ public class TradeTests : GameTest, System.IDisposable
 	}
 
 	[Fact]
+	public void TheOldTriggersMoveNothingForAVehicleWithoutTheirProducts()
+	{
+		StartInTractor();
+		// A harvester: its tank takes crops only, and it comes empty.
+		Change(() => World.harvesterAsset.canPickUp = new FarmProduct[] { World.wheat, World.corn }, () => World.harvesterAsset.canPickUp = null);
+		VehiclesManager.GetInstance().Add(World.harvesterAsset);
+		Engine.RunFrame();
+		Vehicle harvester = VehiclesManager.GetInstance().vehicles.First(v => v.vehicleObject == World.harvesterAsset);
+
+		// The tractor drives off the silo before its wheat is all in.
+		tractor.AddCargo(World.wheat, 20);
+		Drive("OldSiloTrigger", 0.1f);
+		Leave("OldSiloTrigger");
+		int global = World.wheat.amount;
+		Touch(harvester, GameObject.Find("OldSiloTrigger").GetComponent<Collider>(), "OnTriggerEnter");
+		Engine.RunSeconds(1f);
+		Assert.Equal(global, World.wheat.amount);
+
+		World.wheatSeed.amount = 5;
+		Drive("OldBarnTrigger", 1f);
+		Leave("OldBarnTrigger");
+		World.wheatSeed.amount = 5;
+		Touch(harvester, GameObject.Find("OldBarnTrigger").GetComponent<Collider>(), "OnTriggerEnter");
+		Engine.RunSeconds(1f);
+		Assert.True(harvester.GetCargo(World.wheatSeed.path).isNull);
+		Assert.Equal(5, World.wheatSeed.amount);
+	}
+
+	[Fact]
 	public void TheBarnLoadsOnlyTheProductAlreadyCarried()
 	{
 		StartInTractor();
