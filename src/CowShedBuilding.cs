@@ -65,7 +65,7 @@ public class CowShedBuilding : FarmBuilding {
         if (animalUpgrade != null) {
           foreach (CowShedBuildingUpgrade irBuildingUpgrade in upgrades) {
                 if (irBuildingUpgrade.animalType == animal && irBuildingUpgrade.GetValue() > 0) {
-                    capacity = (int) irBuildingUpgrade.GetValue();
+                    capacity += (int) irBuildingUpgrade.GetValue();
                 }
             }
         }

@@ -166,12 +166,12 @@ public class FarmBuilding : ScriptableObject {
 
                 if (cUpgrade.animalType == animalProduct)
                 {
-                    capacity = (int)cUpgrade.GetValue() - cProduct.amount;
+                    capacity += (int)cUpgrade.GetValue();
                 }
             }
         }
 
-        return capacity;
+        return capacity > 0 ? capacity - cProduct.amount : 0;
     }
 
     public int GetAvaiableCapacity()

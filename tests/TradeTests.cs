@@ -530,6 +530,23 @@ public class TradeTests : GameTest, System.IDisposable
 	}
 
 	[Fact]
+	public void EachCowUpgradeAddsItsPlacesToTheCowshed()
+	{
+		CowShedBuildingUpgrade stalls = ScriptableObject.CreateInstance<CowShedBuildingUpgrade>();
+		stalls.upgradeType = FarmBuildingUpgrade.FarmBuildingUpgradeTypes.ANIMAL;
+		stalls.animalType = World.cow;
+		stalls.hasLevels = false;
+		stalls.value = 3;
+		Change(() => World.cowshed.upgrades = new FarmBuildingUpgrade[] { World.cowPlaces, stalls }, () => World.cowshed.upgrades = new FarmBuildingUpgrade[] { World.cowPlaces });
+		StartInTractor();
+		tractor.AddCargo(World.cow, 8);
+		Drive("CowshedTrigger", 0.5f);
+		Press(Box<ProductDealerBoxSell>(null, BuildingPopup.GetInstance().genericSell, World.cow).button);
+		Assert.Equal(8, Stock(World.cowshed, World.cow));
+		Assert.Equal(0, Carried(World.cow));
+	}
+
+	[Fact]
 	public void TooFewCoinsAtTheShopBuysNothing()
 	{
 		StartInTractor();
