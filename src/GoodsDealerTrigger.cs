@@ -9,8 +9,12 @@ public class GoodsDealerTrigger : BuildingTrigger
 	public override void TriggerEnter (Vehicle currentVehicle)
 	{
 		_currentVehicle = currentVehicle;
-		CrossPlatformInputManager.VirtualAxisReference ("Vertical").Update (0f);
-		CrossPlatformInputManager.VirtualAxisReference ("Horizontal").Update (0f);
+		if (CrossPlatformInputManager.VirtualAxisReference ("Vertical") != null) {
+			CrossPlatformInputManager.VirtualAxisReference ("Vertical").Update (0f);
+		}
+		if (CrossPlatformInputManager.VirtualAxisReference ("Horizontal") != null) {
+			CrossPlatformInputManager.VirtualAxisReference ("Horizontal").Update (0f);
+		}
 		EventsManager.GetInstance().ShowBuildingButton(building, false, Player.GetInstance().networkPlayer);
 	}
 	
