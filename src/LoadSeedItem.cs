@@ -50,7 +50,7 @@ public class LoadSeedItem : MonoBehaviour
     {
         label.text = product.productName.ToUpper();
         icon.sprite = SpritesAtlas.GetInstance().GetSprite(product.iconAtlasName, product.iconName);
-        this.amount.text = building.GetProduct(product).amount.ToString();
+        this.amount.text = building.GetProduct(product) != null ? building.GetProduct(product).amount.ToString() : "0";
 
         if (Player.GetInstance().GetActiveVehicle() != null)
         {
@@ -101,7 +101,7 @@ public class LoadSeedItem : MonoBehaviour
     {
         quantity.text = q.ToString() + "KG";
 
-        if (q == Player.GetInstance().currentVehicle.GetCurrentCapacity() || q == building.GetProduct(product).amount)
+        if (q == Player.GetInstance().currentVehicle.GetCurrentCapacity() || building.GetProduct(product) == null || q == building.GetProduct(product).amount)
         {
             plus.GetComponent<Button>().interactable = false;
         }
@@ -124,14 +124,14 @@ public class LoadSeedItem : MonoBehaviour
     {
         q += product.unit_pack * speed;
         int max = Player.GetInstance().currentVehicle.GetCurrentCapacity();
-        int buildingMax = building.GetProduct(product).amount;
+        int buildingMax = building.GetProduct(product) != null ? building.GetProduct(product).amount : 0;
         if (q > max)
         {
             q = max;
         }
-        if (q > building.GetProduct(product).amount)
+        if (q > buildingMax)
         {
-            q = building.GetProduct(product).amount;
+            q = buildingMax;
         }
         SetPlusMinusInterac();
     }
