@@ -389,6 +389,14 @@ public class ProductDealerBox : MonoBehaviour
 		if (Player.GetInstance().GetActiveVehicle() != null)
 		{
 			int num = (int)slider.value;
+			if (!tmpProduct.isNull)
+			{
+				num -= tmpProduct.amount;
+				if (num < 0)
+				{
+					num = 0;
+				}
+			}
 			if ((float)(num * product.weight) > Player.GetInstance().GetActiveVehicle().GetCurrentCapacity())
 			{
 				num = Mathf.FloorToInt((float)(Player.GetInstance().GetActiveVehicle().GetCurrentCapacity() / product.weight));
