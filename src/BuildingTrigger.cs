@@ -95,7 +95,7 @@ public abstract class BuildingTrigger : NetworkBehaviour {
             }
 
             if (tempVeh == null) {
-                currentVehicle = Player.GetInstance().activeVehicle;
+                tempVeh = Player.GetInstance().activeVehicle;
             }
         }
         if (acceptedTags.Length > 0) {

@@ -102,7 +102,7 @@ public class SilosExternalTrigger : BuildingTrigger {
 					}
 				}
 			}
-			if (_currentProduct.isNull || _currentProduct.amount > 0) {
+			if (!_currentProduct.isNull && _currentProduct.amount > 0) {
 				// Clamps to what is left, so the last step takes only the remainder.
 				if (_currentProduct.amount < tickCargo) {
 					tickCargo = _currentProduct.amount;
