@@ -33,6 +33,7 @@ public class UIGenericSell : MonoBehaviour
         for (int i = childCount - 1; i >= 0; i--)
         {
             Destroy(content.GetComponent<RectTransform>().GetChild(i).gameObject);
+            content.GetComponent<RectTransform>().GetChild(i).SetParent(null);
         }
 
         Vehicle v = Player.GetInstance().currentVehicle;
@@ -73,6 +74,7 @@ public class UIGenericSell : MonoBehaviour
     public void Dest(GameObject go)
     {
         Destroy(go);
+        go.transform.SetParent(null);
         if (content.GetComponent<RectTransform>().childCount == 0)
         {
             noContent.SetActive(true);
