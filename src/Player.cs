@@ -188,12 +188,20 @@ public class Player : NetworkBehaviour {
     public void ClearInput() {
 		if (GameController.getInstance().muliplayerGame) {
 			if (networkPlayer.isLocalPlayer) {
-				CrossPlatformInputManager.VirtualAxisReference ("Vertical").Update (0);
-				CrossPlatformInputManager.VirtualAxisReference ("Horizontal").Update (0);
+				if (CrossPlatformInputManager.VirtualAxisReference ("Vertical") != null) {
+					CrossPlatformInputManager.VirtualAxisReference ("Vertical").Update (0);
+				}
+				if (CrossPlatformInputManager.VirtualAxisReference ("Horizontal") != null) {
+					CrossPlatformInputManager.VirtualAxisReference ("Horizontal").Update (0);
+				}
 			}
 		} else {
-			CrossPlatformInputManager.VirtualAxisReference ("Vertical").Update (0);
-			CrossPlatformInputManager.VirtualAxisReference ("Horizontal").Update (0);
+			if (CrossPlatformInputManager.VirtualAxisReference ("Vertical") != null) {
+				CrossPlatformInputManager.VirtualAxisReference ("Vertical").Update (0);
+			}
+			if (CrossPlatformInputManager.VirtualAxisReference ("Horizontal") != null) {
+				CrossPlatformInputManager.VirtualAxisReference ("Horizontal").Update (0);
+			}
 		}
     }
 
