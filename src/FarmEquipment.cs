@@ -469,7 +469,10 @@ public abstract class FarmEquipment : NetworkBehaviour {
 			CargoAdd(cargo);
 		} else {
 			foreach (FarmEquipment chil in connectedChildren) {
-				chil.AddCargo(product, amount);
+				if (chil.vehicleObject.capacity >= product.weight) {
+					chil.AddCargo(product, amount);
+					break;
+				}
 			}
 		}
 	}

@@ -133,6 +133,24 @@ public class FieldTests : GameTest
 		Assert.Equal(5, both.cargo[0].amount);
 	}
 
+	// A tractor that carries nothing itself puts what it loads into one tool, not into each.
+	[Fact]
+	public void SeedLoadedIntoATractorWithTwoToolsGoesIntoOne()
+	{
+		StartNewGame();
+		Vehicle tractor = Tractor(0, 0f, 20f);
+		FieldTool seeder = Hitch(World.seeder, tractor);
+		FieldTool mower = Hitch(World.mower, tractor);
+		World.mower.capacity = 100;
+		try {
+			Load(tractor, World.wheatSeed, 5);
+		} finally {
+			World.mower.capacity = 0;
+		}
+		Assert.Equal(5, seeder.GetCargo(World.wheatSeed.path).amount);
+		Assert.Empty(mower.cargo);
+	}
+
 	[Fact]
 	public void SownCropGrowsStageByStageToItsLastStage()
 	{
