@@ -77,6 +77,7 @@ public class ToolSeeder : Tool {
                 equipment.CargoSet(i, cp);
 
                 remove.Add (equipment.cargo[i]);
+                break;
             } else {
 				remove.Add(equipment.cargo[i]);
 			}

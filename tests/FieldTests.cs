@@ -151,6 +151,22 @@ public class FieldTests : GameTest
 		Assert.Empty(mower.cargo);
 	}
 
+	// Each cell is sown from one seed slot only: the first.
+	[Fact]
+	public void SeederWithTwoSeedsSowsEachCellFromTheFirst()
+	{
+		StartNewGame();
+		Vehicle tractor = Tractor(0, 0f, 30f);
+		FieldTool seeder = Hitch(World.seeder, tractor);
+		Load(tractor, World.wheatSeed, 10);
+		tractor.AddCargo(World.grassSeed, 10);
+		SwitchOn(seeder);
+		Engine.RunFrames(2);
+		Assert.Equal((sbyte)Plants.PlantTypes.WHEAT, Cell(0f, 30f).plantType);
+		Assert.Equal(5, seeder.GetCargo(World.wheatSeed.path).amount);
+		Assert.Equal(10, seeder.GetCargo(World.grassSeed.path).amount);
+	}
+
 	[Fact]
 	public void SownCropGrowsStageByStageToItsLastStage()
 	{
