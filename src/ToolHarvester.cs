@@ -94,7 +94,7 @@ public class ToolHarvester : Tool
 														}
 													}
 												}
-												if (prodInd == -1) {
+												if (prodInd == -1 || cropContainer.buildingProducts[prodInd] != building) {
 													for (int i = 0; i < cropContainer.buildingProducts.Count; i++) {
 														if (cropContainer.buildingProducts[i] == building) {
 															prodInd = i;

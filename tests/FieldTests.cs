@@ -234,6 +234,12 @@ public class FieldTests : GameTest
 		Engine.RunFrames(2);
 		Assert.Equal(2006, World.silo.GetProduct(World.wheat).amount);
 		Assert.Equal((byte)PlantStages.HARVESTED, Cell(0f, 32f).plantStage);
+		// A later crop of corn is stored as corn.
+		Set(0f, 33f, Plants.PlantTypes.CORN, PlantStages.ELEVATOR, 6);
+		harvester.transform.position = new Vector3(0f, 0f, 30f);
+		Engine.RunFrames(2);
+		Assert.Equal(6, World.silo.GetProduct(World.corn).amount);
+		Assert.Equal(2006, World.silo.GetProduct(World.wheat).amount);
 	}
 
 	[Fact]
