@@ -50,10 +50,13 @@ using UnityEngine.Networking;
 
                      break;
                  case VehicleEffectTypes.SHOWHIDE:
-                     effect.goObject.SetActive(true);
+                     if (effect.action == action)
+                     {
+                         effect.goObject.SetActive(true);
+                     }
                      break;
                  case VehicleEffectTypes.PARTICLES:
-                     if (isActive) return;
+                     if (effect.action != action) break;
                      isActive = true;
                      effect.goObject.GetComponent<ParticleSystem>().enableEmission = true;
                      break;
