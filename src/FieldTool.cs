@@ -264,7 +264,7 @@ public class FieldTool : FarmEquipment
     }
 
     public void Disconnect() {
-        if (toolColliders != null) {
+        if (toolColliders != null && !staticConnection && hasJoint) {
             if (toolColliders.transform != null) {
                 toolColliders.transform.parent = transform;
                 toolColliders.transform.localPosition = originColliderPos;

@@ -334,6 +334,7 @@ public class VehicleTests : GameTest, System.IDisposable
 		Assert.Same(trailer.headerPosition, header.transform.parent);
 		Assert.True(trailer.gameObject.activeSelf);
 		Assert.False(header.toolColliders.activeSelf);
+		Assert.Equal(Quaternion.identity, header.toolColliders.transform.localRotation);
 
 		harvester.transform.position += new Vector3(0f, 0f, 5f);
 		Engine.RunFrames(2);
