@@ -108,7 +108,7 @@ public class BaleLoader : MonoBehaviour
 
             if (!isRotation) {
                 isRotation = true;
-                Move();
+                StartCoroutine(Move());
             }
 
             arm.transform.Rotate(new Vector3(0,0, Time.deltaTime * 45f * armDirection));
