@@ -50,7 +50,7 @@ public class HeaderTrailer : NetworkBehaviour
 
 		// Perform raycast to finetune position of attach point
 		RaycastHit hit;
-		if (Physics.Raycast (transform.position, Vector3.down, out hit, LayerMask.NameToLayer("Ground"))) {
+		if (Physics.Raycast (transform.position, Vector3.down, out hit, Mathf.Infinity, 1 << LayerMask.NameToLayer("Ground"))) {
 			Vector3 yTrans = hit.point - transform.position;
 			this.transform.Translate (yTrans);
 		}
