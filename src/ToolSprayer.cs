@@ -59,7 +59,7 @@ public class ToolSprayer : Tool
                 if (equipment.cargo [i].farmProduct.name == "Pesticide")
                 {
                     cargoElement.amount -= equipment.cargo [i].farmProduct.consumption;
-                    cargo = equipment.cargo [i];
+                    cargo = cargoElement;
                     ps.Emit (((int)ps.emission.rate.constantMax));
                 }
             }
@@ -68,7 +68,7 @@ public class ToolSprayer : Tool
                 if (equipment.cargo [i].farmProduct.name == "Manure")
                 {
                     cargoElement.amount -= equipment.cargo [i].farmProduct.consumption;
-                    cargo = equipment.cargo [i];
+                    cargo = cargoElement;
                     if (cargoElement.amount <= 0)
                     {
                         cargoElement.amount = 0;

@@ -193,9 +193,9 @@ public class FieldTests : GameTest
 		SwitchOn(sprayer);
 		Assert.True(sprayer.transform.Find("Spray").GetComponent<ParticleSystem>().enableEmission);
 		Engine.RunFrames(2);
-		// The last manure fertilizes the cell, and the spray stops.
+		// The last manure fertilizes the cell, its empty slot goes, and the spray stops.
 		Assert.True(cell.isFertilized);
-		Assert.Equal(0, sprayer.cargo[0].amount);
+		Assert.Empty(sprayer.cargo);
 		Assert.False(sprayer.transform.Find("Spray").GetComponent<ParticleSystem>().enableEmission);
 		Engine.RunSeconds(121f);
 		// Left for the menu: a new slot's field is not fertilized.
