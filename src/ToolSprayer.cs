@@ -98,7 +98,7 @@ public class ToolSprayer : Tool
                         if (aiTakeBuilding != null)
                         {
                             BuildingProduct bProduct = aiTakeBuilding.GetProduct (productToUse);
-                            if (bProduct.amount > productToUse.consumption)
+                            if (bProduct.amount >= productToUse.consumption)
                             {
                                 if (buildingInd == -1)
                                 {
