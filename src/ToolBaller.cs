@@ -60,7 +60,7 @@ public class ToolBaller : Tool {
 			// If there is no baleling
 			if (!hasBale) {
 				baleType = plant.GetPlantType();
-				currentMaxCapacity = tmpMaxCapacityGrass;
+				currentMaxCapacity = baleType == Plants.PlantTypes.GRASS ? tmpMaxCapacityGrass : tmpMaxCapacityWheat;
 				tmpCapacity += plant.quantity;
 				plant.BalerPlant();
 		
