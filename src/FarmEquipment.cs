@@ -204,9 +204,7 @@ public abstract class FarmEquipment : NetworkBehaviour {
 		FarmVehicleAction act = GetAction(action);
 		if (act != null) {
 			SendAction(act);
-		}
-
-		if (action == FarmVehicleAction.FarmBuildingActions.DEACTIVATE) {
+		} else if (action == FarmVehicleAction.FarmBuildingActions.DEACTIVATE) {
 			Vehicle vehicle = (Vehicle) connectedParent;
 			if (vehicle) {
 				vehicle.topSpeedReduction = 0.75f;
