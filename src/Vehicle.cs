@@ -787,10 +787,10 @@ public class Vehicle : FarmEquipment
                     }
                 }
             }
-            topSpeedReduction = 0.75f;
             VehicleConnection connection = GetConnection(child.slotType);
             if (connection)
             {
+                topSpeedReduction = 0.75f;
                 needUpdate = true;
                 FarmEquipment.VehicleSlot sl = new VehicleSlot();
                 sl.equipment = child;
