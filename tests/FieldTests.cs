@@ -126,11 +126,14 @@ public class FieldTests : GameTest
 		Vehicle second = Tractor(1, 2f, 30f);
 		FieldTool both = Hitch(World.ploughSeeder, second);
 		Load(second, World.wheatSeed, 10);
+		// A second seed in another slot: each cell is sown from the first slot only.
+		second.AddCargo(World.grassSeed, 10);
 		SwitchOn(both);
 		Engine.RunFrames(2);
 		Assert.Equal((sbyte)Plants.PlantTypes.WHEAT, stubble.plantType);
 		Assert.Equal((byte)PlantStages.PLOWED, stubble.plantStage);
 		Assert.Equal(5, both.cargo[0].amount);
+		Assert.Equal(10, both.GetCargo(World.grassSeed.path).amount);
 	}
 
 	// A tractor that carries nothing itself puts what it loads into one tool, not into each.
@@ -149,22 +152,6 @@ public class FieldTests : GameTest
 		}
 		Assert.Equal(5, seeder.GetCargo(World.wheatSeed.path).amount);
 		Assert.Empty(mower.cargo);
-	}
-
-	// Each cell is sown from one seed slot only: the first.
-	[Fact]
-	public void SeederWithTwoSeedsSowsEachCellFromTheFirst()
-	{
-		StartNewGame();
-		Vehicle tractor = Tractor(0, 0f, 30f);
-		FieldTool seeder = Hitch(World.seeder, tractor);
-		Load(tractor, World.wheatSeed, 10);
-		tractor.AddCargo(World.grassSeed, 10);
-		SwitchOn(seeder);
-		Engine.RunFrames(2);
-		Assert.Equal((sbyte)Plants.PlantTypes.WHEAT, Cell(0f, 30f).plantType);
-		Assert.Equal(5, seeder.GetCargo(World.wheatSeed.path).amount);
-		Assert.Equal(10, seeder.GetCargo(World.grassSeed.path).amount);
 	}
 
 	[Fact]
@@ -190,6 +177,11 @@ public class FieldTests : GameTest
 		Vehicle tractor = Tractor(0, 0f, 30f);
 		FieldTool sprayer = Hitch(World.sprayer, tractor);
 		Load(tractor, World.fertilizer, 5);
+		SwitchOn(sprayer);
+		Assert.True(sprayer.transform.Find("Spray").GetComponent<ParticleSystem>().enableEmission);
+		// Switched off, the spray stops; on again, it runs.
+		sprayer.SendAction(FarmVehicleAction.FarmBuildingActions.DEACTIVATE);
+		Assert.False(sprayer.transform.Find("Spray").GetComponent<ParticleSystem>().enableEmission);
 		SwitchOn(sprayer);
 		Assert.True(sprayer.transform.Find("Spray").GetComponent<ParticleSystem>().enableEmission);
 		Engine.RunFrames(2);

@@ -282,22 +282,6 @@ public class VehicleTests : GameTest, System.IDisposable
 	}
 
 	[Fact]
-	public void TheSprayersSprayRunsWhileItIsSwitchedOn()
-	{
-		Start();
-		Vehicle fieldTractor = Buy<Vehicle>(World.fieldTractorAsset);
-		FieldTool sprayer = Buy<FieldTool>(World.sprayer);
-		Engine.RunFrames(2);
-		Enter(fieldTractor);
-		DriveInto(fieldTractor, sprayer);
-		ParticleSystem spray = sprayer.transform.Find("Spray").GetComponent<ParticleSystem>();
-		Press("Driving/ToolOnOff/On");
-		Assert.True(spray.enableEmission);
-		Press("Driving/ToolOnOff/Off");
-		Assert.False(spray.enableEmission);
-	}
-
-	[Fact]
 	public void AToolTooHeavyForTheVehicleIsNotHitched()
 	{
 		Start();
