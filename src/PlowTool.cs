@@ -13,14 +13,14 @@ public class PlowTool : Tool
 	public override void TriggerPlantEnter(PlantObject plant) {
 		if (equipment.isActive) {
 			if (restrict) {
-				if (plant.plantType != 0 && plant.plantStage > 0 || plant.plantType == 0  && plant.plantStage == 6) {
+				if (plant.plantType != (sbyte)Plants.PlantTypes.NOTHING && plant.plantStage > (byte)PlantStages.PLOWED || plant.plantType == (sbyte)Plants.PlantTypes.NOTHING  && plant.plantStage == (byte)PlantStages.EMPTY) {
 					plant.PlowPlant();
 					ps.Emit(((int) ps.emission.rate.constantMax));
 				}
 			}
 			else {
 				plant.PlowPlant();
-				if (plant.plantStage != 0) {
+				if (plant.plantStage != (byte)PlantStages.PLOWED) {
 					ps.Emit(((int) ps.emission.rate.constantMax));
 				}
 			}
@@ -29,6 +29,6 @@ public class PlowTool : Tool
 
 	public override bool IsCorrectTypeAndStage(PlantObject plant)
 	{
-		return !(plant.plantType == 0 && plant.plantStage == 0);
+		return !(plant.plantType == (sbyte)Plants.PlantTypes.NOTHING && plant.plantStage == (byte)PlantStages.PLOWED);
 	}
 }

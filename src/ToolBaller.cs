@@ -107,7 +107,7 @@ public class ToolBaller : Tool {
 
 	public override bool IsCorrectTypeAndStage(PlantObject plant)
 	{
-		return (plant.plantStage == 7 || plant.plantStage == 5) && (plant.GetPlantType() == Plants.PlantTypes.GRASS
+		return (plant.plantStage == (byte)PlantStages.WINDROW || plant.plantStage == (byte)PlantStages.HARVESTED) && (plant.GetPlantType() == Plants.PlantTypes.GRASS
 			|| plant.GetPlantType() == Plants.PlantTypes.WHEAT
 			|| plant.GetPlantType() == Plants.PlantTypes.CORN
 			|| plant.GetPlantType() == Plants.PlantTypes.RAPE);

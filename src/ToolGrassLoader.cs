@@ -45,7 +45,7 @@ public class ToolGrassLoader : Tool {
 
 	public override void TriggerPlantEnter(PlantObject plant) {
 		if (equipment.isActive) {
-			if (plant.plantStage == 7 || plant.plantStage == 5) {
+			if (plant.plantStage == (byte)PlantStages.WINDROW || plant.plantStage == (byte)PlantStages.HARVESTED) {
 				if (plant.GetPlantType() == Plants.PlantTypes.GRASS) {
 					LoaderAction(plant);
 				} 
@@ -54,7 +54,7 @@ public class ToolGrassLoader : Tool {
 	}
 
 	public override bool IsCorrectTypeAndStage(PlantObject plant) {
-		return (plant.plantStage == 7 || plant.plantStage == 5) && plant.GetPlantType() == Plants.PlantTypes.GRASS;
+		return (plant.plantStage == (byte)PlantStages.WINDROW || plant.plantStage == (byte)PlantStages.HARVESTED) && plant.GetPlantType() == Plants.PlantTypes.GRASS;
 	}
 
 	/// <summary>
@@ -62,11 +62,11 @@ public class ToolGrassLoader : Tool {
 	/// </summary>
 	public void LoaderAction(PlantObject plant) {
 		if (equipment.isActive) {
-			if (plant.plantStage == 5 && plant.GetPlantType() == Plants.PlantTypes.GRASS && equipment.connectedParent != null) {
+			if (plant.plantStage == (byte)PlantStages.HARVESTED && plant.GetPlantType() == Plants.PlantTypes.GRASS && equipment.connectedParent != null) {
 				equipment.connectedParent.AddCargo(Plants.GetInstance().GetProductByType(plant.GetPlantType()), plant.quantity);
 				plant.BalerPlant();
 			}
-			if (plant.plantStage == 7 && plant.GetPlantType() == Plants.PlantTypes.GRASS && equipment.connectedParent != null) {
+			if (plant.plantStage == (byte)PlantStages.WINDROW && plant.GetPlantType() == Plants.PlantTypes.GRASS && equipment.connectedParent != null) {
 				equipment.connectedParent.AddCargo(hay, plant.quantity);
 				plant.BalerPlant();
 			}

@@ -31,7 +31,7 @@ public class ToolHarvester : Tool
 		if (equipment != null && equipment.isActive) {
 			foreach (Plants.PlantTypes ptype in currentPlantTypes) {
 
-				if (plant.GetPlantType() == ptype && plant.plantStage == 4) {
+				if (plant.GetPlantType() == ptype && plant.plantStage == (byte)PlantStages.ELEVATOR) {
 					// Show and let harvest grass, since grass in this game represents roughage like straw
 					// and hay
 					if (plant.GetPlantType() == Plants.PlantTypes.GRASS) {
@@ -141,7 +141,7 @@ public class ToolHarvester : Tool
 	public override bool IsCorrectTypeAndStage(PlantObject plant)
 	{
 		foreach (Plants.PlantTypes ptype in currentPlantTypes) {
-			if (plant.GetPlantType() == ptype && plant.plantStage == 4) {
+			if (plant.GetPlantType() == ptype && plant.plantStage == (byte)PlantStages.ELEVATOR) {
 				return true;
 			}
 		}

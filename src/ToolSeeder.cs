@@ -26,7 +26,7 @@ public class ToolSeeder : Tool {
 	}
 
 	public override void TriggerPlantEnter(PlantObject plant) {
-		if (equipment.isActive && plant.plantType == (int)Plants.PlantTypes.DIRT && plant.plantStage == 0) {
+		if (equipment.isActive && plant.plantType == (int)Plants.PlantTypes.DIRT && plant.plantStage == (byte)PlantStages.PLOWED) {
 			SeedPlant(plant);
 		}
 	}
@@ -157,6 +157,6 @@ public class ToolSeeder : Tool {
 
 	public override bool IsCorrectTypeAndStage(PlantObject plant)
 	{
-		return plant.plantType == (int)Plants.PlantTypes.DIRT && plant.plantStage == 0;
+		return plant.plantType == (int)Plants.PlantTypes.DIRT && plant.plantStage == (byte)PlantStages.PLOWED;
 	}
 }

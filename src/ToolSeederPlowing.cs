@@ -78,7 +78,7 @@ public class ToolSeederPlowing : ToolSeeder {
 				if (      // Seed a plant that is different from current type if it is in the dirt state
 						  plant.GetPlantType() != type 
 						  // Or seed the same type if it has reached the turning state or mature state
-						  || plant.GetPlantType() == type && (plant.plantStage == 5 || plant.plantStage == 7)
+						  || plant.GetPlantType() == type && (plant.plantStage == (byte)PlantStages.HARVESTED || plant.plantStage == (byte)PlantStages.WINDROW)
 						) {
 					return true;
 				}

@@ -46,7 +46,7 @@ public class ToolSprayer : Tool
         cargo.amount = 0;
         cargo.farmProduct = null;
         cargo.isNull = true;
-        if (plant.plantStage < 0 || plant.plantStage >= 4 || plant.plantType == 0 || plant.isFertilized)
+        if (plant.plantStage < 0 || plant.plantStage >= (byte)PlantStages.ELEVATOR || plant.plantType == (sbyte)Plants.PlantTypes.NOTHING || plant.isFertilized)
         {
             return;
         }
@@ -166,7 +166,7 @@ public class ToolSprayer : Tool
 
     public override bool IsCorrectTypeAndStage(PlantObject plant)
     {
-        return plant.plantStage >= 0 && plant.plantStage < 4 && plant.plantType != 0 && !plant.isFertilized;
+        return plant.plantStage >= 0 && plant.plantStage < (byte)PlantStages.ELEVATOR && plant.plantType != (sbyte)Plants.PlantTypes.NOTHING && !plant.isFertilized;
     }
 
 }
