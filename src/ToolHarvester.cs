@@ -84,7 +84,7 @@ public class ToolHarvester : Tool
 										FarmBuildingUpgrade upgrade = FarmBuildingUpgrade.GetUpgrade("AIAutoCrop");
 										if (upgrade.IsActive()) {
 											if (cropContainer.GetAvaiableCapacity() > amount * product.weight) {
-												BuildingProduct building = cropContainer.GetProduct(product);
+												BuildingProduct buildingProduct = cropContainer.GetProduct(product);
 												if (buildingInd == -1) {
 													FarmBuilding[] buildings = NetworkManager.singleton.GetComponent<MgNetworkManager>().buildings;
 													for (int i = 0; i < buildings.Length; i++) {
@@ -94,9 +94,9 @@ public class ToolHarvester : Tool
 														}
 													}
 												}
-												if (prodInd == -1 || cropContainer.buildingProducts[prodInd] != building) {
+												if (prodInd == -1 || cropContainer.buildingProducts[prodInd] != buildingProduct) {
 													for (int i = 0; i < cropContainer.buildingProducts.Count; i++) {
-														if (cropContainer.buildingProducts[i] == building) {
+														if (cropContainer.buildingProducts[i] == buildingProduct) {
 															prodInd = i;
 															break;
 														}

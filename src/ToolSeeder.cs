@@ -102,8 +102,8 @@ public class ToolSeeder : Tool {
 					if (upgrade.IsActive()) {
 						// Actually take seed
 						if (aiTakeBuilding != null && currentPlantType != Plants.PlantTypes.DIRT) {
-							BuildingProduct building = aiTakeBuilding.GetProduct(lastUsedSeed);
-							if (building.amount > 100) {
+							BuildingProduct buildingProduct = aiTakeBuilding.GetProduct(lastUsedSeed);
+							if (buildingProduct.amount > 100) {
 								if (buildingInd == -1) {
 									FarmBuilding[] buildings = NetworkManager.singleton.GetComponent<MgNetworkManager>().buildings;
 									for (int i = 0; i < buildings.Length; i++) {
@@ -115,7 +115,7 @@ public class ToolSeeder : Tool {
 								}
 								if (prodInd == -1) {
 									for (int i = 0; i < aiTakeBuilding.buildingProducts.Count; i++) {
-										if (aiTakeBuilding.buildingProducts[i] == building) {
+										if (aiTakeBuilding.buildingProducts[i] == buildingProduct) {
 											prodInd = i;
 											break;
 										}
