@@ -44,10 +44,10 @@ public class FieldTool : FarmEquipment
     public bool isTrailer;
     [HideInInspector] public Collider connector;
 
-    public override void SetChildSaveData(VehicleData a) {
+    public override void SetChildSaveData(VehicleData vd) {
     }
 
-    public override void UpdateChildSaveData(VehicleData a) {
+    public override void UpdateChildSaveData(VehicleData vd) {
     }
 
     public override void Init() {
@@ -77,10 +77,10 @@ public class FieldTool : FarmEquipment
             Debug.LogWarning("[Server] function 'System.Void FieldTool::SpawnHeaderTrailer()' called on client");
             return;
         }
-        GameObject obj = Instantiate(headerTrailerPrefab.gameObject);
-        NetworkServer.Spawn(obj, obj.GetComponent<FieldTool>().vehicleObject.assetId);
-        InitHeaderTrailer(obj);
-        RpcInitHeaderTrailer(obj);
+        GameObject trailerObject = Instantiate(headerTrailerPrefab.gameObject);
+        NetworkServer.Spawn(trailerObject, trailerObject.GetComponent<FieldTool>().vehicleObject.assetId);
+        InitHeaderTrailer(trailerObject);
+        RpcInitHeaderTrailer(trailerObject);
     }
 
     [ClientRpc]
