@@ -1462,7 +1462,7 @@ public class Vehicle : FarmEquipment
     public override bool OnSerialize(NetworkWriter writer, bool forceAll)
     {
         bool result;
-        bool flag = base.OnSerialize(writer, forceAll);
+        bool baseWritten = base.OnSerialize(writer, forceAll);
         if (forceAll)
         {
             writer.WritePackedUInt32(unchecked((uint)currentFuel));
@@ -1493,7 +1493,7 @@ public class Vehicle : FarmEquipment
         {
             writer.WritePackedUInt32(base.syncVarDirtyBits);
         }
-        return result || flag;
+        return result || baseWritten;
     }
 
     // Use this if behaviour has a custom deserializer
@@ -1506,12 +1506,12 @@ public class Vehicle : FarmEquipment
             this.isAIController = reader.ReadBoolean();
             return;
         }
-        int num = (int)reader.ReadPackedUInt32();
-        if ((num & 2) != 0)
+        int dirtyBits = (int)reader.ReadPackedUInt32();
+        if ((dirtyBits & 2) != 0)
         {
             this.currentFuel = (int)reader.ReadPackedUInt32();
         }
-        if ((num & 4) != 0)
+        if ((dirtyBits & 4) != 0)
         {
             this.isAIController = reader.ReadBoolean();
         }
