@@ -937,11 +937,11 @@ public class Vehicle : FarmEquipment
                 {
                     if (tool.vehicleObject.connectionTypes.Length > 0 && vehicleObject.connectionTypes.Length > 0)
                     {
-                        foreach (FarmVehicleConnectionType ct in tool.vehicleObject.connectionTypes)
+                        foreach (FarmVehicleConnectionType toolConnectionType in tool.vehicleObject.connectionTypes)
                         {
-                            foreach (FarmVehicleConnectionType ct2 in vehicleObject.connectionTypes)
+                            foreach (FarmVehicleConnectionType vehicleConnectionType in vehicleObject.connectionTypes)
                             {
-                                if (ct == ct2)
+                                if (toolConnectionType == vehicleConnectionType)
                                 {
                                     result = true;
                                 }
