@@ -221,9 +221,9 @@ public class BaleLoader : MonoBehaviour
 
                     if (!path.HasNextPoint(balId.currentPosition + 1, balesReadyCount)) {
 
-                        var p2 = path.GetPoint(balId.currentPosition);
+                        var lastPoint = path.GetPoint(balId.currentPosition);
 
-                        if (p2.isLoadingPoint) {
+                        if (lastPoint.isLoadingPoint) {
 
                             balesReadyCount++;
                             balId.isActive = false;
