@@ -477,7 +477,7 @@ public abstract class FarmEquipment : NetworkBehaviour {
 
 	public int GetCapacityPercent() {
 		if (GetCapacity() > 0 && GetMaxCapacity() > 0) {
-			return Mathf.CeilToInt(100f / ((float) GetMaxCapacity() / (float) GetCapacity()));
+			return Mathf.CeilToInt(100f / ((float) GetMaxCapacity() / GetCapacity()));
 		} else {
 			return 0;
 		}

@@ -44,7 +44,7 @@ public class ToolHarvester : Tool
                         // Fertilize harvester equipment mechanism
                         if (plant.isFertilized)
                         {
-                            amount = Mathf.CeilToInt((float)amount * 1.5f);
+                            amount = Mathf.CeilToInt(amount * 1.5f);
                         }
 
 						if (equipment.connectedParent != null) {

@@ -69,7 +69,7 @@ public class UIArrowsSteering : MonoBehaviour, IPointerDownHandler, IPointerUpHa
         // While held, input ramps up by 2 per second and is capped at 1. For example, starting
         // from 0.2 it reaches 1 after about 0.4 s.
         this.input += Time.deltaTime * 2f;
-        if ((double) this.input >= 1.0)
+        if (this.input >= 1.0)
             this.input = 1f;
         switch (this.type)
         {

@@ -691,7 +691,7 @@ public class Vehicle : FarmEquipment
     {
         if (currentFuel > 0 && vehicleObject.fuel > 0)
         {
-            return Mathf.RoundToInt(100f / ((float)vehicleObject.fuel / (float)currentFuel));
+            return Mathf.RoundToInt(100f / ((float)vehicleObject.fuel / currentFuel));
         }
 
         return 0;
