@@ -89,54 +89,54 @@ public class PlantsDataxxx : MonoBehaviour
     {
         int widthCount = 40;
         int heightCount = 30;
-        float minWidth = 0;
-        float maxWidth = 0;
-        float minLength = 0;
-        float maxLength = 0;
+        float cfX = 0;
+        float fractionX = 0;
+        float fractionY = 0;
+        float cfY = 0;
         int pivot = 0;
-        bool check1 = false;
-        bool check2 = false;
+        bool foundX = false;
+        bool foundY = false;
         PlantObject tmpNearestData = null;
         float nearestDistance = 41f * 41f;
         Gizmos.color = Color.red;
-        for (int i = 0; (check1 == false || check2 == false) && i < 10; i++)
+        for (int i = 0; (foundX == false || foundY == false) && i < 10; i++)
         {
-            pivot = (int)(Mathf.RoundToInt((heightCount + maxLength) / 2) + (heightCount - 1) * Mathf.RoundToInt((widthCount + minWidth) / 2));
+            pivot = (int)(Mathf.RoundToInt((heightCount + cfY) / 2) + (heightCount - 1) * Mathf.RoundToInt((widthCount + cfX) / 2));
             tmpNearestData = data[pivot];
             if (Mathf.Abs(position.x - tmpNearestData.position.x) <= 0.5f)
             {
-                check1 = true;
+                foundX = true;
             }
             else
             {
-                check1 = false;
+                foundX = false;
                 if (position.x > tmpNearestData.position.x)
                 {
-                    maxWidth = Mathf.Round(widthCount / Mathf.Pow(2, i + 1));
-                    minWidth += maxWidth;
+                    fractionX = Mathf.Round(widthCount / Mathf.Pow(2, i + 1));
+                    cfX += fractionX;
                 }
                 else
                 {
-                    maxWidth = Mathf.Round(widthCount / Mathf.Pow(2, i + 1));
-                    minWidth -= maxWidth;
+                    fractionX = Mathf.Round(widthCount / Mathf.Pow(2, i + 1));
+                    cfX -= fractionX;
                 }
             }
             if (Mathf.Abs(position.y - tmpNearestData.position.y) <= 0.5f)
             {
-                check2 = true;
+                foundY = true;
             }
             else
             {
-                check2 = false;
+                foundY = false;
                 if (position.y > tmpNearestData.position.y)
                 {
-                    minLength = Mathf.Round(heightCount / Mathf.Pow(2, i + 1));
-                    maxLength += minLength;
+                    fractionY = Mathf.Round(heightCount / Mathf.Pow(2, i + 1));
+                    cfY += fractionY;
                 }
                 else
                 {
-                    minLength = Mathf.Round(heightCount / Mathf.Pow(2, i + 1));
-                    maxLength -= minLength;
+                    fractionY = Mathf.Round(heightCount / Mathf.Pow(2, i + 1));
+                    cfY -= fractionY;
                 }
             }
         }
