@@ -101,7 +101,7 @@ public class PlantsDataxxx : MonoBehaviour
         Gizmos.color = Color.red;
         for (int i = 0; (foundX == false || foundY == false) && i < 10; i++)
         {
-            pivot = (int)(Mathf.RoundToInt((heightCount + cfY) / 2) + (heightCount - 1) * Mathf.RoundToInt((widthCount + cfX) / 2));
+            pivot = Mathf.RoundToInt((heightCount + cfY) / 2) + (heightCount - 1) * Mathf.RoundToInt((widthCount + cfX) / 2);
             tmpNearestData = data[pivot];
             if (Mathf.Abs(position.x - tmpNearestData.position.x) <= 0.5f)
             {
