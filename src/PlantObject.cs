@@ -149,7 +149,7 @@ public class PlantObject
                 quantity += this.quantity;
             }
             this.quantity = (byte)Mathf.Min(quantity, byte.MaxValue);
-            if (plantType == 4)
+            if (plantType == (sbyte)Plants.PlantTypes.GRASS)
             {
                 this.plantStage = plantStage;
             } else
@@ -214,7 +214,7 @@ public class PlantObject
             DateTime epochStart = new System.DateTime(1970, 1, 1, 0, 0, 0, System.DateTimeKind.Utc);
             plantTime = (uint)(System.DateTime.UtcNow - epochStart).TotalSeconds;
             UpdateRender();
-            if (plantType == 4)
+            if (plantType == (sbyte)Plants.PlantTypes.GRASS)
             {
                 Draw(Plants.GetInstance().seedBrush);
                 currentField.PlantSeeded(this);
