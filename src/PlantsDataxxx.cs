@@ -33,8 +33,8 @@ public class PlantsDataxxx : MonoBehaviour
 		{
 			plant = data[i];
 			plant.renderPosition = new Vector3 (plant.position.x, transform.position.y + 1f, plant.position.y) + Vector3.left * UnityEngine.Random.Range (-0.1f, 0.1f) + Vector3.forward * UnityEngine.Random.Range (-0.1f, 0.1f);
-			plant.plantType = 1;
-			plant.plantStage = 4;
+			plant.plantType = (sbyte)Plants.PlantTypes.CORN;
+			plant.plantStage = (byte)PlantStages.ELEVATOR;
 			plant.plantTime = 0;
 			plant.quantity = 0;
 		}
