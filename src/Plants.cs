@@ -90,7 +90,7 @@ public class Plants : MonoBehaviour
 
     private PoolManager tmpPoolManager;
 
-    private Renderer plantGameObject;
+    private Renderer plantRenderer;
 
     public static Plants GetInstance()
     {
@@ -241,11 +241,11 @@ public class Plants : MonoBehaviour
         {
             if (data.render == null)
             {
-                plantGameObject = PoolManager.GetInstance().Spawn(data.renderPosition, Quaternion.identity);
-                if (plantGameObject != null)
+                plantRenderer = PoolManager.GetInstance().Spawn(data.renderPosition, Quaternion.identity);
+                if (plantRenderer != null)
                 {
 
-                    data.render = plantGameObject;
+                    data.render = plantRenderer;
                 }
             }
         } else
