@@ -191,13 +191,13 @@ public class Plants : MonoBehaviour
 
     private Field GetNearestField()
     {
-        Field currentField = null;
+        Field nearestField = null;
         float minDistance = 0f;
         foreach (Field field in visibleFields)
         {
             if (minDistance == 0f)
             {
-                currentField = field;
+                nearestField = field;
                 if (_mainCamera != null)
                 {
                     minDistance = Vector3.Distance(_mainCamera.transform.position, field.gameObject.transform.position);
@@ -211,12 +211,12 @@ public class Plants : MonoBehaviour
                     if (distance < minDistance)
                     {
                         minDistance = distance;
-                        currentField = field;
+                        nearestField = field;
                     }
                 }
             }
         }
-        return currentField;
+        return nearestField;
     }
 
     public void PlantSeeded(PlantObject plant)
