@@ -70,7 +70,7 @@ public class Field : NetworkBehaviour {
 	public float currentDistance = Mathf.Infinity;
 	public List<GameObject> boundPlants = new List<GameObject>();
 	
-	PlantObject d;
+	PlantObject nearestPlant;
 	Vector2 pos;
 
 	private void OnEnable()
@@ -181,20 +181,20 @@ public class Field : NetworkBehaviour {
 	[Server]
 	private void CheckPlants()
 	{
-		int k = activeColliders.Count;
-		for (int i = 0; i < k; i++)
+		int colliderCount = activeColliders.Count;
+		for (int i = 0; i < colliderCount; i++)
 		{
 			if(activeColliders[i] != null)
 			{
 				pos = new Vector2(activeColliders[i].transform.position.x, activeColliders[i].transform.position.z);
-				d = FindNearestData(pos);
+				nearestPlant = FindNearestData(pos);
 				
-				if (d != null)
+				if (nearestPlant != null)
 				{
-					float dist = Vector2.Distance(pos, d.position);
+					float dist = Vector2.Distance(pos, nearestPlant.position);
 					if (dist < 1f && activeColliders[i].parent.GetTool().connectedVehicle != null)
 					{
-						activeColliders[i].parent.TriggerPlantEnter(d);
+						activeColliders[i].parent.TriggerPlantEnter(nearestPlant);
 						if (activeColliders[i] is ToolTedderCollider)
 						{
 							((ToolTedderCollider)activeColliders[i]).isTriggered = true;
