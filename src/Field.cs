@@ -350,31 +350,31 @@ public class Field : NetworkBehaviour {
 	public void SetPlants(PlantObject[] plantData, GameObject callingPlayerObject)
 	{
 		time = new uint[plantData.Length];
-		convert = new int[plantData.Length];
+		infos = new int[plantData.Length];
 		for (int i = 0; i < plantData.Length; i++)
 		{
-			convert[plantData[i].index]  = plantData[i].quantity;
-			convert[plantData[i].index]  = convert[plantData[i].index] << 4;
-			convert[plantData[i].index]  += plantData[i].plantType;
-			convert[plantData[i].index]  = convert[plantData[i].index] << 4;
-			convert[plantData[i].index]  += plantData[i].plantStage;
-			convert[plantData[i].index]  = convert[plantData[i].index] << 1;
-			convert[plantData[i].index]  += plantData[i].isFertilized ? 1 : 0;
-			convert[plantData[i].index]  = convert[plantData[i].index] << 1;
+			infos[plantData[i].index]  = plantData[i].quantity;
+			infos[plantData[i].index]  = infos[plantData[i].index] << 4;
+			infos[plantData[i].index]  += plantData[i].plantType;
+			infos[plantData[i].index]  = infos[plantData[i].index] << 4;
+			infos[plantData[i].index]  += plantData[i].plantStage;
+			infos[plantData[i].index]  = infos[plantData[i].index] << 1;
+			infos[plantData[i].index]  += plantData[i].isFertilized ? 1 : 0;
+			infos[plantData[i].index]  = infos[plantData[i].index] << 1;
 			time[plantData[i].index] = plantData[i].plantTime;
 		}
-		int byteSize = 200;
+		int partsSize = 200;
 		
 		MgNetworkPlayer netPlayer = callingPlayerObject.GetComponent<MgNetworkPlayer>();
 		
-		for (int i = 0; i < time.Length; i += byteSize)
+		for (int i = 0; i < time.Length; i += partsSize)
 		{
-		   tempTime = new uint[(time.Length - i > byteSize) ? byteSize : time.Length - i];
-		   tempConvert = new int[(time.Length - i > byteSize) ? byteSize : time.Length - i];
+		   tempTime = new uint[(time.Length - i > partsSize) ? partsSize : time.Length - i];
+		   tempInfos = new int[(time.Length - i > partsSize) ? partsSize : time.Length - i];
 		   System.Array.Copy(time, i, tempTime, 0, tempTime.Length);
-		   System.Array.Copy(convert, i, tempConvert, 0, tempConvert.Length);
+		   System.Array.Copy(infos, i, tempInfos, 0, tempInfos.Length);
 
-		   netPlayer.FieldPartInit(index, i, tempTime, tempConvert);
+		   netPlayer.FieldPartInit(index, i, tempTime, tempInfos);
 		   
 		}
 	}
@@ -554,10 +554,10 @@ public class Field : NetworkBehaviour {
 
 	public int index = 1;
 	
-	int[] convert;
+	int[] infos;
 	
 	uint[] tempTime;
-	int[] tempConvert;
+	int[] tempInfos;
 
 	List<Vector3> p = new List<Vector3>();
 	
