@@ -559,18 +559,18 @@ public class Field : NetworkBehaviour {
 	uint[] tempTime;
 	int[] tempInfos;
 
-	List<Vector3> p = new List<Vector3>();
+	List<Vector3> gizmoPositions = new List<Vector3>();
 	
 	void OnDrawGizmos()
 	{
 		Gizmos.color = Color.green;
-		if (p.Count > 0)
+		if (gizmoPositions.Count > 0)
 		{
-			float num = 1;
-			foreach (Vector3 v3 in p)
+			float height = 1;
+			foreach (Vector3 v3 in gizmoPositions)
 			{
-				Gizmos.DrawCube(v3 + Vector3.up * num, Vector3.one * 0.99f);
-				num++;
+				Gizmos.DrawCube(v3 + Vector3.up * height, Vector3.one * 0.99f);
+				height++;
 			}
 		}
 	}
