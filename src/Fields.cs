@@ -207,8 +207,7 @@ public class Fields : MonoBehaviour {
 			if(MGFile.Exists(fileName))
 			{
 				try{
-					List<Bale.BaleData> debaleData = MGFile.Load<List<Bale.BaleData>>(fileName);
-					bales = debaleData;
+					bales = MGFile.Load<List<Bale.BaleData>>(fileName);
 
 					GameObject b;
 					foreach (Bale.BaleData baleData in bales)
