@@ -264,18 +264,18 @@ public class Fields : MonoBehaviour {
 			string fileName = Application.persistentDataPath + "/field_ " + field.index + "_" + GameController.getInstance().currentSlot + ".mg";
 			if (MGFile.Exists(fileName))
 			{
-				Field.PlantData[] dF = MGFile.Load<Field.PlantData[]>(fileName);
-				if(dF.Length > 0)
+				Field.PlantData[] savedPlants = MGFile.Load<Field.PlantData[]>(fileName);
+				if(savedPlants.Length > 0)
 				{
-					for(int i = 0; i< dF.Length;i++)
+					for(int i = 0; i< savedPlants.Length;i++)
 					{
 						PlantObject it = field.data[i];
 						it.renderPosition = new Vector3(it.position.x, field.transform.position.y + 1, it.position.y) + Vector3.left * UnityEngine.Random.Range(-0.1f,0.1f) + Vector3.forward * UnityEngine.Random.Range(-0.1f,0.1f);
-						it.plantType = dF[i].plantType;
-						it.plantTime = dF[i].plantTime;
-						it.plantStage = dF[i].plantStage;
-						it.isFertilized = dF[i].isFertilized;
-						it.quantity = dF[i].quantity;
+						it.plantType = savedPlants[i].plantType;
+						it.plantTime = savedPlants[i].plantTime;
+						it.plantStage = savedPlants[i].plantStage;
+						it.isFertilized = savedPlants[i].isFertilized;
+						it.quantity = savedPlants[i].quantity;
 						it.currentField = field;
 						it.render = null;
 						if (it.plantType != 0)
