@@ -213,10 +213,10 @@ public class GrassSpawner : MonoBehaviour
 		}
 	}
 	
-	void SpawnInCircle(Transform obj)
+	void SpawnInCircle(Transform grass)
 	{
 		rotate = this.transform.rotation * Quaternion.Euler( new Vector3(0f, Random.Range(-90f, 90f), 0f));
-		obj.transform.position = transform.position + rotate * new Vector3(0,0f, Random.Range(range - 5f, range + 5f));
-		obj.transform.position = new Vector3(obj.position.x, 1671.054f, obj.position.z);
+		grass.transform.position = transform.position + rotate * new Vector3(0,0f, Random.Range(range - 5f, range + 5f));
+		grass.transform.position = new Vector3(grass.position.x, 1671.054f, grass.position.z);
 	}
 }
