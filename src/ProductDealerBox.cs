@@ -191,20 +191,20 @@ public class ProductDealerBox : MonoBehaviour
 			{
 				CargoProduct cargo = Player.GetInstance().GetActiveVehicle().GetCargo(product.path);
 				tmpProduct = cargo;
-				int num = 0;
+				int toolProductAmount = 0;
 				if (Player.GetInstance().GetActiveVehicle().connectedChildren.Count > 0)
 				{
 					foreach (FieldTool connectedChild in Player.GetInstance().GetActiveVehicle().connectedChildren)
 					{
 						if (connectedChild.vehicleObject.productAmount > 0)
 						{
-							num = connectedChild.vehicleObject.productAmount;
+							toolProductAmount = connectedChild.vehicleObject.productAmount;
 						}
 					}
 				}
-				if (num > 0)
+				if (toolProductAmount > 0)
 				{
-					slider.maxValue = num;
+					slider.maxValue = toolProductAmount;
 				}
 				else
 				{
@@ -215,20 +215,20 @@ public class ProductDealerBox : MonoBehaviour
 			}
 			else
 			{
-				int num2 = 0;
+				int toolProductAmount = 0;
 				if (Player.GetInstance().GetActiveVehicle().connectedChildren.Count > 0)
 				{
-					foreach (FieldTool connectedChild2 in Player.GetInstance().GetActiveVehicle().connectedChildren)
+					foreach (FieldTool connectedChild in Player.GetInstance().GetActiveVehicle().connectedChildren)
 					{
-						if (connectedChild2.vehicleObject.productAmount > 0)
+						if (connectedChild.vehicleObject.productAmount > 0)
 						{
-							num2 = connectedChild2.vehicleObject.productAmount;
+							toolProductAmount = connectedChild.vehicleObject.productAmount;
 						}
 					}
 				}
-				if (num2 > 0)
+				if (toolProductAmount > 0)
 				{
-					slider.maxValue = num2;
+					slider.maxValue = toolProductAmount;
 				}
 				else
 				{
@@ -269,40 +269,40 @@ public class ProductDealerBox : MonoBehaviour
 			{
 				CargoProduct cargo = Player.GetInstance().GetActiveVehicle().GetCargo(product.path);
 				tmpProduct = cargo;
-				int num = 0;
+				int toolProductAmount = 0;
 				if (Player.GetInstance().GetActiveVehicle().connectedChildren.Count > 0)
 				{
 					foreach (FieldTool connectedChild in Player.GetInstance().GetActiveVehicle().connectedChildren)
 					{
 						if (connectedChild.vehicleObject.productAmount > 0)
 						{
-							num = connectedChild.vehicleObject.productAmount;
+							toolProductAmount = connectedChild.vehicleObject.productAmount;
 						}
 					}
 				}
-				if (num > 0)
+				if (toolProductAmount > 0)
 				{
-					slider.maxValue = num;
+					slider.maxValue = toolProductAmount;
 				}
 				else
 				{
 					slider.maxValue = Mathf.FloorToInt((float)(Player.GetInstance().GetActiveVehicle().GetCurrentCapacity() / product.weight + cargo.amount));
 				}
 				slider.value = cargo.amount;
-				int num2 = (int)slider.value - cargo.amount;
-				if (num2 < 0)
+				int buyAmount = (int)slider.value - cargo.amount;
+				if (buyAmount < 0)
 				{
-					num2 = 0;
+					buyAmount = 0;
 				}
-				buyPrice.text = (num2 * product.coinPrice).ToString();
-				int num3 = (int)slider.value;
-				if (num3 > cargo.amount)
+				buyPrice.text = (buyAmount * product.coinPrice).ToString();
+				int sellAmount = (int)slider.value;
+				if (sellAmount > cargo.amount)
 				{
-					num3 = cargo.amount;
+					sellAmount = cargo.amount;
 				}
 				if (sellPrice != null)
 				{
-					sellPrice.text = (num3 * product.sellCoinPrice).ToString();
+					sellPrice.text = (sellAmount * product.sellCoinPrice).ToString();
 				}
 				if (sellButton != null)
 				{
@@ -312,20 +312,20 @@ public class ProductDealerBox : MonoBehaviour
 			else
 			{
 				slider.value = 0f;
-				int num4 = 0;
+				int toolProductAmount = 0;
 				if (Player.GetInstance().GetActiveVehicle().connectedChildren.Count > 0)
 				{
-					foreach (FieldTool connectedChild2 in Player.GetInstance().GetActiveVehicle().connectedChildren)
+					foreach (FieldTool connectedChild in Player.GetInstance().GetActiveVehicle().connectedChildren)
 					{
-						if (connectedChild2.vehicleObject.productAmount > 0)
+						if (connectedChild.vehicleObject.productAmount > 0)
 						{
-							num4 = connectedChild2.vehicleObject.productAmount;
+							toolProductAmount = connectedChild.vehicleObject.productAmount;
 						}
 					}
 				}
-				if (num4 > 0)
+				if (toolProductAmount > 0)
 				{
-					slider.maxValue = num4;
+					slider.maxValue = toolProductAmount;
 				}
 				else
 				{
@@ -359,27 +359,27 @@ public class ProductDealerBox : MonoBehaviour
 		{
 			if (!tmpProduct.isNull)
 			{
-				int num = (int)slider.value - tmpProduct.amount;
-				if (num < 0)
+				int buyAmount = (int)slider.value - tmpProduct.amount;
+				if (buyAmount < 0)
 				{
-					num = 0;
+					buyAmount = 0;
 				}
-				int num2 = (int)slider.value;
-				if (num2 > tmpProduct.amount)
+				int sellAmount = (int)slider.value;
+				if (sellAmount > tmpProduct.amount)
 				{
-					num2 = tmpProduct.amount;
+					sellAmount = tmpProduct.amount;
 				}
-				int num3 = num * product.coinPrice / product.unit_pack;
-				int num4 = num2 * product.sellCoinPrice / product.unit_pack;
-				buyPrice.text = num3.ToString();
-				sellPrice.text = num4.ToString();
+				int buyCoins = buyAmount * product.coinPrice / product.unit_pack;
+				int sellCoins = sellAmount * product.sellCoinPrice / product.unit_pack;
+				buyPrice.text = buyCoins.ToString();
+				sellPrice.text = sellCoins.ToString();
 			}
 			else
 			{
-				int num5 = Mathf.FloorToInt(slider.value * product.coinPrice / product.unit_pack);
-				int num6 = Mathf.FloorToInt(slider.value * product.sellCoinPrice / product.unit_pack);
-				buyPrice.text = num5.ToString();
-				sellPrice.text = num6.ToString();
+				int buyCoins = Mathf.FloorToInt(slider.value * product.coinPrice / product.unit_pack);
+				int sellCoins = Mathf.FloorToInt(slider.value * product.sellCoinPrice / product.unit_pack);
+				buyPrice.text = buyCoins.ToString();
+				sellPrice.text = sellCoins.ToString();
 			}
 		}
 	}
