@@ -388,52 +388,52 @@ public class ProductDealerBox : MonoBehaviour
 	{
 		if (Player.GetInstance().GetActiveVehicle() != null)
 		{
-			int num = (int)slider.value;
+			int amount = (int)slider.value;
 			if (!tmpProduct.isNull)
 			{
-				num -= tmpProduct.amount;
-				if (num < 0)
+				amount -= tmpProduct.amount;
+				if (amount < 0)
 				{
-					num = 0;
+					amount = 0;
 				}
 			}
-			if ((float)(num * product.weight) > Player.GetInstance().GetActiveVehicle().GetCurrentCapacity())
+			if ((float)(amount * product.weight) > Player.GetInstance().GetActiveVehicle().GetCurrentCapacity())
 			{
-				num = Mathf.FloorToInt((float)(Player.GetInstance().GetActiveVehicle().GetCurrentCapacity() / product.weight));
+				amount = Mathf.FloorToInt((float)(Player.GetInstance().GetActiveVehicle().GetCurrentCapacity() / product.weight));
 			}
-			if (num > buildingProduct.amount)
+			if (amount > buildingProduct.amount)
 			{
-				num = buildingProduct.amount;
+				amount = buildingProduct.amount;
 			}
-			int num2 = 0;
+			int toolProductAmount = 0;
 			if (Player.GetInstance().GetActiveVehicle().connectedChildren.Count > 0)
 			{
 				foreach (FieldTool connectedChild in Player.GetInstance().GetActiveVehicle().connectedChildren)
 				{
 					if (connectedChild.vehicleObject.productAmount > 0)
 					{
-						num2 = connectedChild.vehicleObject.productAmount;
+						toolProductAmount = connectedChild.vehicleObject.productAmount;
 					}
 				}
 			}
-			if (num2 > 0)
+			if (toolProductAmount > 0)
 			{
-				int num3 = 0;
+				int cargoAmount = 0;
 				List<CargoProduct> cargoAll = Player.GetInstance().GetActiveVehicle().GetCargoAll();
 				foreach (CargoProduct item in cargoAll)
 				{
-					num3 += item.amount;
+					cargoAmount += item.amount;
 				}
-				if (num > num2 - num3)
+				if (amount > toolProductAmount - cargoAmount)
 				{
-					num = num2 - num3;
+					amount = toolProductAmount - cargoAmount;
 				}
 			}
-			buildingProduct.amount -= num;
+			buildingProduct.amount -= amount;
 			EventsManager.GetInstance().BuildingCapacityChanged(building);
-			if (num > 0)
+			if (amount > 0)
 			{
-				Player.GetInstance().GetActiveVehicle().AddCargo(product, num);
+				Player.GetInstance().GetActiveVehicle().AddCargo(product, amount);
 			}
 		}
 		UpdateFarmSliderRange(Player.GetInstance().GetActiveVehicle());
@@ -445,9 +445,9 @@ public class ProductDealerBox : MonoBehaviour
 		{
 			ErrorEventsManager.GetInstance().GameException("Vehicle manager IO save error", ex.Message + " in ProductDealerBox.LoadProduct", ex.StackTrace);
 		}
-		catch (Exception ex2)
+		catch (Exception ex)
 		{
-			ErrorEventsManager.GetInstance().GameException("Vehicle manager general save error", ex2.Message + " in ProductDealerBox.LoadProduct", ex2.StackTrace);
+			ErrorEventsManager.GetInstance().GameException("Vehicle manager general save error", ex.Message + " in ProductDealerBox.LoadProduct", ex.StackTrace);
 		}
 	}
 
@@ -455,24 +455,24 @@ public class ProductDealerBox : MonoBehaviour
 	{
 		if (Player.GetInstance().GetActiveVehicle() != null)
 		{
-			int num = (int)slider.value;
+			int amount = (int)slider.value;
 			if (product.GetType().ToString() == "FarmAnimal")
 			{
-				if (num > ((CowShedBuilding)building).GetAvaiableCapacity((FarmAnimal)product))
+				if (amount > ((CowShedBuilding)building).GetAvaiableCapacity((FarmAnimal)product))
 				{
-					num = ((CowShedBuilding)building).GetAvaiableCapacity((FarmAnimal)product);
+					amount = ((CowShedBuilding)building).GetAvaiableCapacity((FarmAnimal)product);
 				}
-				if (num == 0)
+				if (amount == 0)
 				{
 					BuildingPopup.GetInstance().ShowNoAnimalSpacePopup();
 				}
 			}
-			else if (num > Mathf.FloorToInt((float)(building.GetAvaiableCapacity() / product.weight)))
+			else if (amount > Mathf.FloorToInt((float)(building.GetAvaiableCapacity() / product.weight)))
 			{
-				num = Mathf.FloorToInt((float)(building.GetAvaiableCapacity() / product.weight));
+				amount = Mathf.FloorToInt((float)(building.GetAvaiableCapacity() / product.weight));
 			}
-			num = Player.GetInstance().GetActiveVehicle().RemoveCargo(product.path, num);
-			buildingProduct.amount += num;
+			amount = Player.GetInstance().GetActiveVehicle().RemoveCargo(product.path, amount);
+			buildingProduct.amount += amount;
 			EventsManager.GetInstance().BuildingCapacityChanged(building);
 		}
 		UpdateFarmSliderRange(Player.GetInstance().GetActiveVehicle());
@@ -484,9 +484,9 @@ public class ProductDealerBox : MonoBehaviour
 		{
 			ErrorEventsManager.GetInstance().GameException("Vehicle manager IO save error", ex.Message + " in ProductDealerBox.UnloadProduct", ex.StackTrace);
 		}
-		catch (Exception ex2)
+		catch (Exception ex)
 		{
-			ErrorEventsManager.GetInstance().GameException("Vehicle manager general save error", ex2.Message + " in ProductDealerBox.UnloadProduct", ex2.StackTrace);
+			ErrorEventsManager.GetInstance().GameException("Vehicle manager general save error", ex.Message + " in ProductDealerBox.UnloadProduct", ex.StackTrace);
 		}
 	}
 
@@ -494,13 +494,13 @@ public class ProductDealerBox : MonoBehaviour
 	{
 		if (Player.GetInstance().GetActiveVehicle() != null)
 		{
-			int num = (int)slider.value;
-			if (!tmpProduct.isNull && num > tmpProduct.amount)
+			int amount = (int)slider.value;
+			if (!tmpProduct.isNull && amount > tmpProduct.amount)
 			{
-				num = tmpProduct.amount;
+				amount = tmpProduct.amount;
 			}
-			int coins = Player.GetInstance().GetActiveVehicle().RemoveCargo(product.path, num);
-			MGPaymentSystem.getInstance().addCoins(product.sellCoinPrice * coins / product.unit_pack);
+			int removedAmount = Player.GetInstance().GetActiveVehicle().RemoveCargo(product.path, amount);
+			MGPaymentSystem.getInstance().addCoins(product.sellCoinPrice * removedAmount / product.unit_pack);
 		}
 		UpdateSliderRange(Player.GetInstance().GetActiveVehicle());
 		try
@@ -511,9 +511,9 @@ public class ProductDealerBox : MonoBehaviour
 		{
 			ErrorEventsManager.GetInstance().GameException("Vehicle manager IO save error", ex.Message + " in ProductDealerBox.SellProduct", ex.StackTrace);
 		}
-		catch (Exception ex2)
+		catch (Exception ex)
 		{
-			ErrorEventsManager.GetInstance().GameException("Vehicle manager general save error", ex2.Message + " in ProductDealerBox.SellProduct", ex2.StackTrace);
+			ErrorEventsManager.GetInstance().GameException("Vehicle manager general save error", ex.Message + " in ProductDealerBox.SellProduct", ex.StackTrace);
 		}
 	}
 
@@ -521,47 +521,47 @@ public class ProductDealerBox : MonoBehaviour
 	{
 		if (Player.GetInstance().GetActiveVehicle() != null)
 		{
-			int num = (int)slider.value;
+			int amount = (int)slider.value;
 			if (!tmpProduct.isNull)
 			{
-				num -= tmpProduct.amount;
-				if (num < 0)
+				amount -= tmpProduct.amount;
+				if (amount < 0)
 				{
-					num = 0;
+					amount = 0;
 				}
 			}
-			if ((float)(num * product.weight) > Player.GetInstance().GetActiveVehicle().GetCurrentCapacity())
+			if ((float)(amount * product.weight) > Player.GetInstance().GetActiveVehicle().GetCurrentCapacity())
 			{
-				num = Mathf.FloorToInt((float)(Player.GetInstance().GetActiveVehicle().GetCurrentCapacity() / product.weight));
+				amount = Mathf.FloorToInt((float)(Player.GetInstance().GetActiveVehicle().GetCurrentCapacity() / product.weight));
 			}
-			int num2 = 0;
+			int toolProductAmount = 0;
 			if (Player.GetInstance().GetActiveVehicle().connectedChildren.Count > 0)
 			{
 				foreach (FieldTool connectedChild in Player.GetInstance().GetActiveVehicle().connectedChildren)
 				{
 					if (connectedChild.vehicleObject.productAmount > 0)
 					{
-						num2 = connectedChild.vehicleObject.productAmount;
+						toolProductAmount = connectedChild.vehicleObject.productAmount;
 					}
 				}
 			}
-			if (num2 > 0)
+			if (toolProductAmount > 0)
 			{
-				int num3 = 0;
+				int cargoAmount = 0;
 				List<CargoProduct> cargoAll = Player.GetInstance().GetActiveVehicle().GetCargoAll();
 				foreach (CargoProduct item in cargoAll)
 				{
-					num3 += item.amount;
+					cargoAmount += item.amount;
 				}
-				if (num > num2 - num3)
+				if (amount > toolProductAmount - cargoAmount)
 				{
-					num = num2 - num3;
+					amount = toolProductAmount - cargoAmount;
 				}
 			}
-			buyNum = num;
+			buyNum = amount;
 			if (buyNum > 0f)
 			{
-				MGPaymentSystem.getInstance().buyItem((Inapp)product, Mathf.FloorToInt((float)(num / product.unit_pack)), base.gameObject, -1, 1f);
+				MGPaymentSystem.getInstance().buyItem((Inapp)product, Mathf.FloorToInt((float)(amount / product.unit_pack)), base.gameObject, -1, 1f);
 			}
 		}
 		UpdateSliderRange(Player.GetInstance().GetActiveVehicle());
@@ -573,9 +573,9 @@ public class ProductDealerBox : MonoBehaviour
 		{
 			ErrorEventsManager.GetInstance().GameException("Vehicle manager IO save error", ex.Message + " in ProductDealerBox.BuyProduct", ex.StackTrace);
 		}
-		catch (Exception ex2)
+		catch (Exception ex)
 		{
-			ErrorEventsManager.GetInstance().GameException("Vehicle manager general save error", ex2.Message + " in ProductDealerBox.BuyProduct", ex2.StackTrace);
+			ErrorEventsManager.GetInstance().GameException("Vehicle manager general save error", ex.Message + " in ProductDealerBox.BuyProduct", ex.StackTrace);
 		}
 	}
 
