@@ -141,7 +141,7 @@ public class ProductDealerBox : MonoBehaviour
 					buyButton.SetActive(false);
 					sellButton.SetActive(false);
 				}
-				if ((bool)unloadButton && (bool)loadButton)
+				if (unloadButton && loadButton)
 				{
 					unloadButton.SetActive(false);
 					loadButton.SetActive(false);
@@ -149,7 +149,7 @@ public class ProductDealerBox : MonoBehaviour
 			}
 			else
 			{
-				if ((bool)unloadButton && (bool)loadButton)
+				if (unloadButton && loadButton)
 				{
 					unloadButton.SetActive(false);
 					loadButton.SetActive(false);
@@ -208,7 +208,7 @@ public class ProductDealerBox : MonoBehaviour
 				}
 				else
 				{
-					slider.maxValue = Mathf.FloorToInt((float)(Player.GetInstance().GetActiveVehicle().GetCurrentCapacity() / product.weight + cargo.amount));
+					slider.maxValue = Mathf.FloorToInt(Player.GetInstance().GetActiveVehicle().GetCurrentCapacity() / product.weight + cargo.amount);
 				}
 				slider.value = cargo.amount;
 				unloadButton.SetActive(true);
@@ -232,7 +232,7 @@ public class ProductDealerBox : MonoBehaviour
 				}
 				else
 				{
-					slider.maxValue = Mathf.FloorToInt((float)(Player.GetInstance().GetActiveVehicle().GetCurrentCapacity() / product.weight));
+					slider.maxValue = Mathf.FloorToInt(Player.GetInstance().GetActiveVehicle().GetCurrentCapacity() / product.weight);
 				}
 				slider.value = 0f;
 				unloadButton.SetActive(false);
@@ -286,7 +286,7 @@ public class ProductDealerBox : MonoBehaviour
 				}
 				else
 				{
-					slider.maxValue = Mathf.FloorToInt((float)(Player.GetInstance().GetActiveVehicle().GetCurrentCapacity() / product.weight + cargo.amount));
+					slider.maxValue = Mathf.FloorToInt(Player.GetInstance().GetActiveVehicle().GetCurrentCapacity() / product.weight + cargo.amount);
 				}
 				slider.value = cargo.amount;
 				int buyAmount = (int)slider.value - cargo.amount;
@@ -329,7 +329,7 @@ public class ProductDealerBox : MonoBehaviour
 				}
 				else
 				{
-					slider.maxValue = Mathf.FloorToInt((float)(Player.GetInstance().GetActiveVehicle().GetCurrentCapacity() / product.weight));
+					slider.maxValue = Mathf.FloorToInt(Player.GetInstance().GetActiveVehicle().GetCurrentCapacity() / product.weight);
 				}
 				buyPrice.text = (slider.value * product.coinPrice).ToString();
 				if (sellButton != null)
@@ -354,7 +354,7 @@ public class ProductDealerBox : MonoBehaviour
 
 	private void UpdateSlider(float value)
 	{
-		tooltip.text = (Mathf.FloorToInt(value / (float)product.unit_pack) * product.unit_pack).ToString();
+		tooltip.text = (Mathf.FloorToInt(value / product.unit_pack) * product.unit_pack).ToString();
 		if (boxType == BoxType.STORE)
 		{
 			if (!tmpProduct.isNull)
@@ -399,7 +399,7 @@ public class ProductDealerBox : MonoBehaviour
 			}
 			if ((float)(amount * product.weight) > Player.GetInstance().GetActiveVehicle().GetCurrentCapacity())
 			{
-				amount = Mathf.FloorToInt((float)(Player.GetInstance().GetActiveVehicle().GetCurrentCapacity() / product.weight));
+				amount = Mathf.FloorToInt(Player.GetInstance().GetActiveVehicle().GetCurrentCapacity() / product.weight);
 			}
 			if (amount > buildingProduct.amount)
 			{
@@ -467,9 +467,9 @@ public class ProductDealerBox : MonoBehaviour
 					BuildingPopup.GetInstance().ShowNoAnimalSpacePopup();
 				}
 			}
-			else if (amount > Mathf.FloorToInt((float)(building.GetAvaiableCapacity() / product.weight)))
+			else if (amount > Mathf.FloorToInt(building.GetAvaiableCapacity() / product.weight))
 			{
-				amount = Mathf.FloorToInt((float)(building.GetAvaiableCapacity() / product.weight));
+				amount = Mathf.FloorToInt(building.GetAvaiableCapacity() / product.weight);
 			}
 			amount = Player.GetInstance().GetActiveVehicle().RemoveCargo(product.path, amount);
 			buildingProduct.amount += amount;
@@ -532,7 +532,7 @@ public class ProductDealerBox : MonoBehaviour
 			}
 			if ((float)(amount * product.weight) > Player.GetInstance().GetActiveVehicle().GetCurrentCapacity())
 			{
-				amount = Mathf.FloorToInt((float)(Player.GetInstance().GetActiveVehicle().GetCurrentCapacity() / product.weight));
+				amount = Mathf.FloorToInt(Player.GetInstance().GetActiveVehicle().GetCurrentCapacity() / product.weight);
 			}
 			int toolProductAmount = 0;
 			if (Player.GetInstance().GetActiveVehicle().connectedChildren.Count > 0)
