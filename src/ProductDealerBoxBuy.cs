@@ -212,13 +212,13 @@ public class ProductDealerBoxBuy : MonoBehaviour {
 	{
 		if (plus.GetComponent<Button> ().interactable) {
 			if (boxType != ProductDealerBox.BoxType.COIN_STORE) {
-				int check = Mathf.Min (interval * speed, buildingProduct.amount - q);
-				check = Mathf.Min (check, GetVehicleCapacity() / product.weight - q);
-				this.q += check;
+				int step = Mathf.Min (interval * speed, buildingProduct.amount - q);
+				step = Mathf.Min (step, GetVehicleCapacity() / product.weight - q);
+				this.q += step;
 			} else {
-				int check = Mathf.Min (product.unit_pack * speed, GetVehicleCapacity () / product.weight - q);
-                check = Mathf.Min(check, MGPaymentSystem.getInstance().getCoins() * product.unit_pack / product.coinPrice - q);
-                this.q += check;
+				int step = Mathf.Min (product.unit_pack * speed, GetVehicleCapacity () / product.weight - q);
+                step = Mathf.Min(step, MGPaymentSystem.getInstance().getCoins() * product.unit_pack / product.coinPrice - q);
+                this.q += step;
 			}
 			SetPlusMinusInterac();
 		}

@@ -209,13 +209,13 @@ public class ProductDealerBoxSell : MonoBehaviour
     {
         if (plus.GetComponent<Button>().interactable)
         {
-            int val = Mathf.Min(interval * speed, tmpProdOwner.cargo[tmpProdIndex].amount - q);
+            int step = Mathf.Min(interval * speed, tmpProdOwner.cargo[tmpProdIndex].amount - q);
             if (boxType == ProductDealerBox.BoxType.FARM)
             {
-                val = Mathf.Min(val, building.GetAvaiableCapacity() / product.weight - q);
+                step = Mathf.Min(step, building.GetAvaiableCapacity() / product.weight - q);
             }
 
-            q += val;
+            q += step;
             SetPlusMinusInterac();
         }
     }
