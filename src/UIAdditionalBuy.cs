@@ -25,16 +25,16 @@ public class UIAdditionalBuy : MonoBehaviour
         {
             Destroy(box.gameObject);
         }
-        foreach (ProductData productsData in productsData)
+        foreach (ProductData productData in productsData)
         {
             RectTransform newProdBuyBox = Instantiate(itemPrefab);
             newProdBuyBox.SetParent(gameObject.GetComponent<RectTransform>());
             newProdBuyBox.GetComponent<RectTransform>().localScale = Vector3.one;
             newProdBuyBox.GetComponent<RectTransform>().localPosition = Vector3.one;
             ProductDealerBoxBuyAdditional newProdBuyBoxProductDealerBox = newProdBuyBox.GetComponent<ProductDealerBoxBuyAdditional>();
-            newProdBuyBoxProductDealerBox.product = productsData.product;
+            newProdBuyBoxProductDealerBox.product = productData.product;
             newProdBuyBoxProductDealerBox.building = building;
-            newProdBuyBoxProductDealerBox.upgrade = productsData.upgrade;
+            newProdBuyBoxProductDealerBox.upgrade = productData.upgrade;
             newProdBuyBoxProductDealerBox.Init();
         }
     }

@@ -25,16 +25,16 @@ public class UIAdditionalSell : MonoBehaviour
         {
             Destroy(box.gameObject);
         }
-        foreach (ProductData productsData in productsData)
+        foreach (ProductData productData in productsData)
         {
             RectTransform newProdBuyBox = Instantiate(itemPrefab);
             newProdBuyBox.SetParent(gameObject.GetComponent<RectTransform>());
             newProdBuyBox.GetComponent<RectTransform>().localScale = Vector3.one;
             newProdBuyBox.GetComponent<RectTransform>().localPosition = Vector3.one;
             ProductDealerBoxSellAdditional newProdBuyBoxProductDealerBox = newProdBuyBox.GetComponent<ProductDealerBoxSellAdditional>();
-            newProdBuyBoxProductDealerBox.product = productsData.product;
+            newProdBuyBoxProductDealerBox.product = productData.product;
             newProdBuyBoxProductDealerBox.building = building;
-            newProdBuyBoxProductDealerBox.upgrade = productsData.upgrade;
+            newProdBuyBoxProductDealerBox.upgrade = productData.upgrade;
             newProdBuyBoxProductDealerBox.Init();
         }
     }
