@@ -116,7 +116,7 @@ public class DelayedBuy : MonoBehaviour
                             {
                                 if (GameController.getInstance().store.inappsInternal[j].name == dProduct.productName)
                                 {
-                                    BuildingProduct prod = GameController.getInstance().buildingsList.buildings[i].GetProduct((FarmProduct)(object)GameController.getInstance().store.inappsInternal[j]);
+                                    BuildingProduct prod = GameController.getInstance().buildingsList.buildings[i].GetProduct((FarmProduct)GameController.getInstance().store.inappsInternal[j]);
 
                                     if (prod != null)
                                     {

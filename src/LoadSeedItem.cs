@@ -194,7 +194,7 @@ public class LoadSeedItem : MonoBehaviour
         BuildingProduct bproduct = building.GetProduct(product);
         if (bproduct != null)
         {
-            int numOfUnits = Mathf.FloorToInt((float)(Player.GetInstance().currentVehicle.GetCurrentCapacity() / product.weight));
+            int numOfUnits = Mathf.FloorToInt(Player.GetInstance().currentVehicle.GetCurrentCapacity() / product.weight);
             if (numOfUnits > q)
             {
                 numOfUnits = q;
