@@ -7,11 +7,11 @@ public class CowShedBuilding : FarmBuilding {
     public CowShedBuildingUpgrade GetAnimalUpgrade() {
         int topRank = 0;
         CowShedBuildingUpgrade topUpgrade = null;
-        foreach (CowShedBuildingUpgrade irBuildingUpgrade in upgrades) {
-            if (irBuildingUpgrade.upgradeType == FarmBuildingUpgrade.FarmBuildingUpgradeTypes.ANIMAL &&
-                irBuildingUpgrade.rank > topRank) {
-                topUpgrade = irBuildingUpgrade;
-                topRank = irBuildingUpgrade.rank;
+        foreach (CowShedBuildingUpgrade upgrade in upgrades) {
+            if (upgrade.upgradeType == FarmBuildingUpgrade.FarmBuildingUpgradeTypes.ANIMAL &&
+                upgrade.rank > topRank) {
+                topUpgrade = upgrade;
+                topRank = upgrade.rank;
             }
         }
         if (topUpgrade == null) {
@@ -24,8 +24,8 @@ public class CowShedBuilding : FarmBuilding {
     public override bool HasCapacity(FarmAnimal animal) {
         var animalUpgrade = GetAnimalUpgrade();
         if (animalUpgrade != null) {
-          foreach (CowShedBuildingUpgrade irBuildingUpgrade in upgrades) {
-                if (irBuildingUpgrade.animalType == animal && irBuildingUpgrade.GetValue() > 0) {
+          foreach (CowShedBuildingUpgrade upgrade in upgrades) {
+                if (upgrade.animalType == animal && upgrade.GetValue() > 0) {
                     return true;
                 }
             }
@@ -35,9 +35,9 @@ public class CowShedBuilding : FarmBuilding {
 
     public int GetMaxCapacity(FarmAnimal animal) {
         int capacity = 0;
-        foreach (CowShedBuildingUpgrade irBuildingUpgrade in upgrades) {
-            if (irBuildingUpgrade.animalType == animal) {
-                capacity += (int) irBuildingUpgrade.GetValue();
+        foreach (CowShedBuildingUpgrade upgrade in upgrades) {
+            if (upgrade.animalType == animal) {
+                capacity += (int) upgrade.GetValue();
             }
         }
         return capacity;
@@ -45,8 +45,8 @@ public class CowShedBuilding : FarmBuilding {
 
     public int GetMaxCapacity() {
         int capacity = 0;
-        foreach (CowShedBuildingUpgrade irBuildingUpgrade in upgrades) {
-            capacity += (int) irBuildingUpgrade.GetValue();
+        foreach (CowShedBuildingUpgrade upgrade in upgrades) {
+            capacity += (int) upgrade.GetValue();
         }
         return capacity;
     }
@@ -63,9 +63,9 @@ public class CowShedBuilding : FarmBuilding {
         CowShedBuildingUpgrade animalUpgrade = GetAnimalUpgrade();
         int capacity = 0;
         if (animalUpgrade != null) {
-          foreach (CowShedBuildingUpgrade irBuildingUpgrade in upgrades) {
-                if (irBuildingUpgrade.animalType == animal && irBuildingUpgrade.GetValue() > 0) {
-                    capacity += (int) irBuildingUpgrade.GetValue();
+          foreach (CowShedBuildingUpgrade upgrade in upgrades) {
+                if (upgrade.animalType == animal && upgrade.GetValue() > 0) {
+                    capacity += (int) upgrade.GetValue();
                 }
             }
         }

@@ -9,9 +9,9 @@ public class CowShedBuildingUpgrade : FarmBuildingUpgrade {
         if (!hasLevels) {
             return this.value;
         }
-        FarmBuildingUpgradeLevel irFarmBuildingUpgradeLevel = GetCurrentUpgrade();
-        if (irFarmBuildingUpgradeLevel != null) {
-            return irFarmBuildingUpgradeLevel.value;
+        FarmBuildingUpgradeLevel upgradeLevel = GetCurrentUpgrade();
+        if (upgradeLevel != null) {
+            return upgradeLevel.value;
         }
 
         return this.value;
