@@ -35,10 +35,10 @@ public class TutorialUI : MonoBehaviour
     /// </summary>
     public static TutorialUI GetInstance()
     {
-        if ((UnityEngine.Object) TutorialUI._instance == (UnityEngine.Object) null)
+        if (TutorialUI._instance == null)
         {
             GameObject gameObject = GameObject.Find("Tutorial");
-            if ((UnityEngine.Object) gameObject != (UnityEngine.Object) null)
+            if (gameObject != null)
                 TutorialUI._instance = gameObject.GetComponent<TutorialUI>();
         }
         return TutorialUI._instance;
@@ -58,7 +58,7 @@ public class TutorialUI : MonoBehaviour
             this._currentObject = tutorialObject;
             this.ShowPage(tutorialObject.screens[this.currentPage]);
             // Without an active vehicle the page is shown but nothing is paused.
-            if ((UnityEngine.Object) Player.GetInstance().GetActiveVehicle() == (UnityEngine.Object) null)
+            if (Player.GetInstance().GetActiveVehicle() == null)
                 return;
             Player.GetInstance().GetActiveVehicle().PauseVehicle();
         }
@@ -101,7 +101,7 @@ public class TutorialUI : MonoBehaviour
             this._currentObject.isDone = true;
             this.isShowing = false;
             this.content.SetActive(false);
-            if ((UnityEngine.Object) Player.GetInstance().GetActiveVehicle() == (UnityEngine.Object) null)
+            if (Player.GetInstance().GetActiveVehicle() == null)
                 return;
             Player.GetInstance().GetActiveVehicle().ResumeVehicle();
         }

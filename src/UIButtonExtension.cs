@@ -33,14 +33,14 @@ public class UIButtonExtension : MonoBehaviour, IPointerDownHandler, IPointerUpH
         // Disables the parent ScrollRect while pressed so the press does not scroll the list.
         // OnPointerUp enables the same ScrollRect again.
         this.scrollRect = this.gameObject.GetComponentInParent<ScrollRect>();
-        if ((Object) this.scrollRect != (Object) null)
+        if (this.scrollRect != null)
             this.scrollRect.enabled = false;
         this.pointerDownActions.Invoke();
     }
 
     public void OnPointerUp(PointerEventData eventData)
     {
-        if ((Object) this.scrollRect != (Object) null)
+        if (this.scrollRect != null)
             this.scrollRect.enabled = true;
         this.pointerUpActions.Invoke();
     }

@@ -10,7 +10,7 @@ public class UIButtonSound : MonoBehaviour, IPointerDownHandler, IEventSystemHan
     public void OnPointerDown(PointerEventData eventData)
     {
         // No sound is played while no GameController exists.
-        if (!((Object) GameController.getInstance() != (Object) null))
+        if (GameController.getInstance() == null)
             return;
         GameController.getInstance().PlayButtonSound();
     }

@@ -28,7 +28,7 @@ public class UICameraOrbit : MonoBehaviour, IPointerDownHandler, IDragHandler, I
 
     public void OnEnable()
     {
-        if (!((Object) this.uiControl.mainCamera != (Object) null))
+        if (this.uiControl.mainCamera == null)
             return;
         this.camera = this.uiControl.mainCamera.transform;
         this.cf = this.uiControl.mainCamera.transform.GetComponent<CameraFollow>();
@@ -46,14 +46,14 @@ public class UICameraOrbit : MonoBehaviour, IPointerDownHandler, IDragHandler, I
     public void OnPointerDown(PointerEventData eventData)
     {
         // Pauses CameraFollow while the finger is down so that it does not override the drag.
-        if ((Object) this.cf != (Object) null)
+        if (this.cf != null)
             this.cf.isActive = false;
         this.isPointerDown = true;
     }
 
     public void OnPointerUp(PointerEventData eventData)
     {
-        if ((Object) this.cf != (Object) null)
+        if (this.cf != null)
             this.cf.isActive = true;
         this.isPointerDown = false;
     }
@@ -71,9 +71,9 @@ public class UICameraOrbit : MonoBehaviour, IPointerDownHandler, IDragHandler, I
     private void LateUpdate()
     {
         // Retries binding every frame until a main camera exists.
-        if ((Object) this.cf == (Object) null)
+        if (this.cf == null)
         {
-            if (!((Object) this.uiControl.mainCamera != (Object) null))
+            if (this.uiControl.mainCamera == null)
                 return;
             this.camera = this.uiControl.mainCamera.transform;
             this.cf = this.uiControl.mainCamera.transform.GetComponent<CameraFollow>();
@@ -86,7 +86,7 @@ public class UICameraOrbit : MonoBehaviour, IPointerDownHandler, IDragHandler, I
 
     private void DoOribit()
     {
-        if ((Object) this.camera == (Object) null || (Object) this.cf.target == (Object) null || !((Behaviour) this.cf).enabled)
+        if (this.camera == null || this.cf.target == null || !this.cf.enabled)
             return;
         this.camera.position = this.cf.target.position;
         // Pitch is limited to ±40 degrees and yaw to ±60 degrees around the target's heading.
@@ -99,11 +99,11 @@ public class UICameraOrbit : MonoBehaviour, IPointerDownHandler, IDragHandler, I
 
     private void DoOrbitTPS()
     {
-        if ((Object) this.camera == (Object) null || (Object) this.cf.target == (Object) null || !((Behaviour) this.cf).enabled)
+        if (this.camera == null || this.cf.target == null || !this.cf.enabled)
             return;
         // After 2 s of following with no drag, the orbit angle tracks CameraFollow. Otherwise the
         // drag angle drives CameraFollow.
-        if ((double) this.cf.startFollowTimer >= 2.0 && this.cf.isActive)
+        if (this.cf.startFollowTimer >= 2.0 && this.cf.isActive)
             this.m_orbitX = this.cf.m_smoothTargetAngle;
         else
             this.cf.m_smoothTargetAngle = this.m_orbitX;
@@ -124,9 +124,9 @@ public class UICameraOrbit : MonoBehaviour, IPointerDownHandler, IDragHandler, I
     /// </summary>
     private static float ClampAngle(float yawAngle, float min, float max)
     {
-        if ((double) yawAngle < -360.0)
+        if (yawAngle < -360.0)
             yawAngle += 360f;
-        else if ((double) yawAngle > 360.0)
+        else if (yawAngle > 360.0)
             yawAngle -= 360f;
         return Mathf.Clamp(yawAngle, min, max);
     }

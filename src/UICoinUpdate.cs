@@ -43,7 +43,7 @@ public class UICoinUpdate : MonoBehaviour
 
     private void CoinUpdate()
     {
-        if ((Object) this.coinValue != (Object) null)
+        if (this.coinValue != null)
         {
             // The first update after Awake or a clearOnEnable refresh only sets the text.
             if (this.isFirstCoinAnimation)
@@ -51,8 +51,8 @@ public class UICoinUpdate : MonoBehaviour
             else if (!LeanTween.isTweening(this.coinValue.gameObject))
             {
                 // Ping-pongs twice, out to the colour or scale and back.
-                LeanTween.textColor((RectTransform) ((Component) this.coinValue).GetComponent<RectTransform>(), this.color, this.animationTime).setLoopPingPong().setRepeat(2);
-                LeanTween.scale(((Component) this.coinValue).gameObject, new Vector3(this.animationScale, this.animationScale, this.animationScale), this.animationTime).setLoopPingPong().setRepeat(2);
+                LeanTween.textColor(this.coinValue.GetComponent<RectTransform>(), this.color, this.animationTime).setLoopPingPong().setRepeat(2);
+                LeanTween.scale(this.coinValue.gameObject, new Vector3(this.animationScale, this.animationScale, this.animationScale), this.animationTime).setLoopPingPong().setRepeat(2);
             }
             this.coinValue.text = MGPaymentSystem.getInstance().getCoins().ToString();
         }

@@ -37,7 +37,7 @@ public class UIConnectionApprouvePanel : MonoBehaviour
     {
         if (this.ap != null)
             this.ap(this.conn, this.pcid);
-        Object.Destroy((Object) this.gameObject);
+        Object.Destroy(this.gameObject);
     }
 
     /// <summary>
@@ -47,6 +47,6 @@ public class UIConnectionApprouvePanel : MonoBehaviour
     {
         if (this.re != null)
             this.re(this.conn, this.pcid);
-        Object.Destroy((Object) this.gameObject);
+        Object.Destroy(this.gameObject);
     }
 }
