@@ -93,8 +93,7 @@ public class UICameraOrbit : MonoBehaviour, IPointerDownHandler, IDragHandler, I
         this.m_orbitY = UICameraOrbit.ClampAngle(this.m_orbitY, -40f, 40f);
         this.m_orbitX = UICameraOrbit.ClampAngle(this.m_orbitX, -60f, 60f);
         // At 60 fps with damping 10, each frame covers about 1/6 of the remaining turn.
-        Quaternion quaternion = Quaternion.Slerp(this.camera.rotation, Quaternion.Euler(this.m_orbitY, this.cf.target.eulerAngles.y + this.m_orbitX, 0.0f), Time.deltaTime * this.cameraDamping);
-        this.camera.rotation = quaternion;
+        this.camera.rotation = Quaternion.Slerp(this.camera.rotation, Quaternion.Euler(this.m_orbitY, this.cf.target.eulerAngles.y + this.m_orbitX, 0.0f), Time.deltaTime * this.cameraDamping);
     }
 
     private void DoOrbitTPS()
