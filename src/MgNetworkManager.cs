@@ -42,7 +42,7 @@ public class MgNetworkManager : NetworkManager {
 	{
 		foreach(FarmVehicle fv in farmEquipmentSpawn)
 		{
-			ClientScene.RegisterSpawnHandler(fv.assetId, (SpawnDelegate)SpawnEquipment, (UnSpawnDelegate)UnSpawnEquipment);
+			ClientScene.RegisterSpawnHandler(fv.assetId, SpawnEquipment, UnSpawnEquipment);
 		}
 	}
 
@@ -60,8 +60,7 @@ public class MgNetworkManager : NetworkManager {
 			{
 				GameObject go = Resources.Load(fv.resourcesPath, typeof(GameObject)) as GameObject;
 				FarmEquipment fe = go.GetComponent<FarmEquipment>();
-				GameObject spawned = (GameObject)Object.Instantiate(go, position, Quaternion.identity);
-				return spawned;
+				return Object.Instantiate(go, position, Quaternion.identity);
 			}
 		}
 
@@ -177,7 +176,7 @@ public class MgNetworkManager : NetworkManager {
 
 	void SpawnPlayer(NetworkConnection conn, short playerControllerId)
 	{
-		GameObject spawned = Instantiate(base.playerPrefab) as GameObject;
+		GameObject spawned = Instantiate(base.playerPrefab);
 		spawned.transform.position = GameController.getInstance().GetDefault().player.getPosition();
 		NetworkServer.AddPlayerForConnection(conn, spawned, playerControllerId);
 		mPlayers.Add (spawned);

@@ -251,7 +251,7 @@ public class UIControl : MonoBehaviour
 
 		int capacityPerc = activeVehicle.GetCapacityPercent ();
 
-		uFillcapacity.Set (((float)capacityPerc) / 100f);
+		uFillcapacity.Set (capacityPerc / 100f);
 
 		Dictionary<FarmProduct,float> prod_quants = new Dictionary<FarmProduct, float> ();
 		float baseQuantity = 0;
@@ -344,7 +344,7 @@ public class UIControl : MonoBehaviour
 			invItem.transform.localPosition = Vector3.zero;
             
 		}
-		anim.SetFloat ("Speed", 1f / ((float)(prod_quants.Count + 1)));
+		anim.SetFloat ("Speed", 1f / (prod_quants.Count + 1));
 	}
 
 	public void ToogleShowCargo ()
@@ -375,7 +375,7 @@ public class UIControl : MonoBehaviour
 	void FuelUpdate ()
 	{
 		if (Player.GetInstance ().GetActiveVehicle () && uFillFuel) {
-			uFillFuel.Set (((float)Player.GetInstance ().GetActiveVehicle ().GetFuelPercent ()) / 100f);
+			uFillFuel.Set (Player.GetInstance ().GetActiveVehicle ().GetFuelPercent () / 100f);
 		}
 	}
 

@@ -102,7 +102,7 @@ public class UIMap : MonoBehaviour
             }
 
 
-            GameObject newMark = Instantiate(player, newPlayer.transform.position, newPlayer.transform.rotation) as GameObject;
+            GameObject newMark = Instantiate(player, newPlayer.transform.position, newPlayer.transform.rotation);
             // Marker colour is set only in multiplayer games.
             if(GameController.getInstance().muliplayerGame)
             {
@@ -672,7 +672,7 @@ public class UIMap : MonoBehaviour
     private void RecalculateMapBounds()
     {
         float cameraRange = renderTextureCam.GetComponent<Camera>().orthographicSize;
-        float cameraVerticalRange = cameraRange * (1f - ((float)Screen.height / (float)Screen.width));
+        float cameraVerticalRange = cameraRange * (1f - ((float)Screen.height / Screen.width));
         maxX = const_maxX - cameraRange;
         maxZ = const_maxZ - cameraRange + cameraVerticalRange;
         minX = const_minX + cameraRange;
