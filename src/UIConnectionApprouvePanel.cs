@@ -10,8 +10,8 @@ public class UIConnectionApprouvePanel : MonoBehaviour
 {
     public Text text;
     private NetworkConnection conn;
-    private MgNetworkManager.SendConnection ap;
-    private MgNetworkManager.SendConnection re;
+    private MgNetworkManager.SendConnection approve;
+    private MgNetworkManager.SendConnection reject;
     private short pcid;
 
     public UIConnectionApprouvePanel()
@@ -21,12 +21,12 @@ public class UIConnectionApprouvePanel : MonoBehaviour
     /// <summary>
     /// conn must be non-null because its address is read for the message.
     /// </summary>
-    public void InitPanel(NetworkConnection conn, short pcid, MgNetworkManager.SendConnection ap, MgNetworkManager.SendConnection re)
+    public void InitPanel(NetworkConnection conn, short pcid, MgNetworkManager.SendConnection approve, MgNetworkManager.SendConnection reject)
     {
         this.text.text = "<b>Client with ip " + conn.address + "</b>\n is asking you for permission to connect";
         this.conn = conn;
-        this.ap = ap;
-        this.re = re;
+        this.approve = approve;
+        this.reject = reject;
         this.pcid = pcid;
     }
 
@@ -35,8 +35,8 @@ public class UIConnectionApprouvePanel : MonoBehaviour
     /// </summary>
     public void Approuved()
     {
-        if (this.ap != null)
-            this.ap(this.conn, this.pcid);
+        if (this.approve != null)
+            this.approve(this.conn, this.pcid);
         Object.Destroy(this.gameObject);
     }
 
@@ -45,8 +45,8 @@ public class UIConnectionApprouvePanel : MonoBehaviour
     /// </summary>
     public void Rejected()
     {
-        if (this.re != null)
-            this.re(this.conn, this.pcid);
+        if (this.reject != null)
+            this.reject(this.conn, this.pcid);
         Object.Destroy(this.gameObject);
     }
 }
