@@ -71,9 +71,9 @@ public class UIControl : MonoBehaviour
 	public static UIControl GetInstance ()
 	{
 		if (_instance == null) {
-			GameObject obj = GameObject.Find ("UI");
-			if (obj != null) {
-				_instance = obj.GetComponent<UIControl> ();
+			GameObject go = GameObject.Find ("UI");
+			if (go != null) {
+				_instance = go.GetComponent<UIControl> ();
 			}
 		}
 		return _instance;
@@ -84,8 +84,8 @@ public class UIControl : MonoBehaviour
 	private void Awake ()
 	{
 		InventoryItem[] invItems = invItemContainer.GetComponentsInChildren<InventoryItem> ();
-		foreach (InventoryItem obj in invItems) {
-			Destroy (obj.gameObject);
+		foreach (InventoryItem invItem in invItems) {
+			Destroy (invItem.gameObject);
 		}
 		items = new Dictionary<FarmProduct, InventoryItem> ();
 	}
@@ -213,8 +213,8 @@ public class UIControl : MonoBehaviour
 	private void VehicleChanged ()
 	{
 		InventoryItem[] invItems = invItemContainer.GetComponentsInChildren<InventoryItem> ();
-		foreach (InventoryItem obj in invItems) {
-			Destroy (obj.gameObject);
+		foreach (InventoryItem invItem in invItems) {
+			Destroy (invItem.gameObject);
 		}
 		items = new Dictionary<FarmProduct, InventoryItem> ();
 
@@ -429,8 +429,8 @@ public class UIControl : MonoBehaviour
 				if (vehicle.HasCapacity ()) {
 					capacity.SetActive (true);
 					InventoryItem[] invItems = invItemContainer.GetComponentsInChildren<InventoryItem> ();
-					foreach (InventoryItem obj in invItems) {
-						Destroy (obj.gameObject);
+					foreach (InventoryItem invItem in invItems) {
+						Destroy (invItem.gameObject);
 					}
 					items = new Dictionary<FarmProduct, InventoryItem> ();
 					CapacityUpdateVehicle (true, vehicle.vehicleObject);
@@ -448,8 +448,8 @@ public class UIControl : MonoBehaviour
 			if (Player.GetInstance ().GetActiveVehicle ().HasCapacity ()) {
 				capacity.SetActive (true);
 				InventoryItem[] invItems = invItemContainer.GetComponentsInChildren<InventoryItem> ();
-				foreach (InventoryItem obj in invItems) {
-					Destroy (obj.gameObject);
+				foreach (InventoryItem invItem in invItems) {
+					Destroy (invItem.gameObject);
 				}
 				items = new Dictionary<FarmProduct, InventoryItem> ();
 				CapacityUpdateVehicle (true, Player.GetInstance ().GetActiveVehicle ().vehicleObject);
@@ -549,9 +549,9 @@ public class UIControl : MonoBehaviour
 
 	public void PlayShowAnimation ()
 	{
-		GameObject ab = GameObject.Find ("MenuCanvas/iCloud");
-		Animator anim = ab.GetComponent<Animator> ();
-		anim.Play ("Show");
+		GameObject iCloud = GameObject.Find ("MenuCanvas/iCloud");
+		Animator iCloudAnimator = iCloud.GetComponent<Animator> ();
+		iCloudAnimator.Play ("Show");
 	}
 
 	public void CloseAllPopups ()
