@@ -469,10 +469,10 @@ public class Player : NetworkBehaviour {
 
 	private void SetVehicleAsParent(GameObject vehObject) {
 		_fpsController.enabled = false;
-		GameObject parget = vehObject.GetComponent<Vehicle> ().seatPosition.gameObject ;
-		transform.position = parget.transform.position + transform.up;
-		transform.rotation = parget.transform.rotation;
-		transform.SetParent (parget.transform) ;
+		GameObject seat = vehObject.GetComponent<Vehicle> ().seatPosition.gameObject ;
+		transform.position = seat.transform.position + transform.up;
+		transform.rotation = seat.transform.rotation;
+		transform.SetParent (seat.transform) ;
 		GetComponent<NetworkTransform> ().enabled = false;
 
 		vehObject.GetComponent<Vehicle>().UpdatePhysicsLOD();
@@ -537,9 +537,9 @@ public class Player : NetworkBehaviour {
 		}
 
 		if (GameController.getInstance ().muliplayerGame && !isLocalPlayer && playerNameLabel != null) {
-			MgNetworkPlayer mgrMgNetworkPlayer = GetComponent<MgNetworkPlayer>();
-			if (mgrMgNetworkPlayer.playerName.ToUpper() != playerNameLabel.nameLabel.text) {
-				playerNameLabel.SetName(uiLabelPos, mgrMgNetworkPlayer.playerName, FarmerColor.colors[mgrMgNetworkPlayer.playerColor]);
+			MgNetworkPlayer netPlayer = GetComponent<MgNetworkPlayer>();
+			if (netPlayer.playerName.ToUpper() != playerNameLabel.nameLabel.text) {
+				playerNameLabel.SetName(uiLabelPos, netPlayer.playerName, FarmerColor.colors[netPlayer.playerColor]);
                 
                 foreach (Renderer part in colorChangingParts) {
                     part.material.color = FarmerColor.shirtColors[GetComponent<MgNetworkPlayer>().playerColor];                    
