@@ -785,7 +785,7 @@ public class Player : NetworkBehaviour {
 				model.GetComponent<Animator>().SetFloat ("Blend", GetActiveVehicle ().GetComponent<CarUserControl> ().GetSteeringValue()) ;
 			}
 		} else {
-			if (steeringType != 1) {
+			if (steeringType != (int)GameSteeringType.SteeringType.ARROWS) {
 				if (handsInVehicle) {
 					driverHands.GetComponent<Animator>().SetFloat ("Blend", CrossPlatformInputManager.GetAxis ("Horizontal")) ;
 				} else {
