@@ -231,7 +231,7 @@ public class UIMap : MonoBehaviour
         UpdatePointsList();
 
         float lerper = (renderTextureCam.GetComponent<Camera>().orthographicSize - minCameraSize) / (maxCameraSize - minCameraSize);
-        float height2 = Mathf.Lerp(13, 50, lerper);
+        float iconScale = Mathf.Lerp(13, 50, lerper);
 
         foreach (MapIconPoint p in iconPoints)
         {
@@ -240,7 +240,7 @@ public class UIMap : MonoBehaviour
                 Transform mapItemT = p.GetComponent<Transform>();
                 if (mapItemT != null)
                 {
-                    mapItemT.localScale = new Vector3(height2, height2, height2);
+                    mapItemT.localScale = new Vector3(iconScale, iconScale, iconScale);
                 }
             }
         }
@@ -249,7 +249,7 @@ public class UIMap : MonoBehaviour
 
         // Player markers get the same scale as icons.
         for (int a = 0; a < players.Count; a++) {
-            players[a].mark.transform.localScale = new Vector3(height2, height2, height2);
+            players[a].mark.transform.localScale = new Vector3(iconScale, iconScale, iconScale);
         }
 
         if (Player.GetInstance() != null)
@@ -346,7 +346,7 @@ public class UIMap : MonoBehaviour
         }
 
         float lerper = (renderTextureCam.GetComponent<Camera>().orthographicSize - minCameraSize) / (maxCameraSize - minCameraSize);
-        float height2 = Mathf.Lerp(13, 50, lerper);
+        float iconScale = Mathf.Lerp(13, 50, lerper);
 
         foreach (MapIconPoint p in iconPoints)
         {
@@ -355,7 +355,7 @@ public class UIMap : MonoBehaviour
                 Transform mapItemT = p.GetComponent<Transform>();
                 if (mapItemT != null)
                 {
-                    mapItemT.localScale = new Vector3(height2, height2, height2);
+                    mapItemT.localScale = new Vector3(iconScale, iconScale, iconScale);
                 }
             }
         }
@@ -363,7 +363,7 @@ public class UIMap : MonoBehaviour
 
 
         for (int a = 0; a < players.Count; a++) {
-            players[a].mark.transform.localScale = new Vector3(height2, height2, height2);
+            players[a].mark.transform.localScale = new Vector3(iconScale, iconScale, iconScale);
         }
     }
 
@@ -441,7 +441,7 @@ public class UIMap : MonoBehaviour
         // 120) / 60 = 0.5, giving Lerp(13, 50, 0.5) = 31.5. At 120 the scale is 13; at 180 it is
         // 50.
         float lerper = (renderTextureCam.GetComponent<Camera>().orthographicSize - minCameraSize) / (maxCameraSize - minCameraSize);
-        float height2 = Mathf.Lerp(13, 50, lerper);
+        float iconScale = Mathf.Lerp(13, 50, lerper);
 
         foreach (MapIconPoint p in iconPoints)
         {
@@ -450,13 +450,13 @@ public class UIMap : MonoBehaviour
                 Transform mapItemT = p.GetComponent<Transform>();
                 if (mapItemT != null)
                 {
-                    mapItemT.localScale = new Vector3(height2, height2, height2);
+                    mapItemT.localScale = new Vector3(iconScale, iconScale, iconScale);
                 }
             }
         }
 
         for (int a = 0; a < players.Count; a++) {
-            players[a].mark.transform.localScale = new Vector3(height2, height2, height2);
+            players[a].mark.transform.localScale = new Vector3(iconScale, iconScale, iconScale);
         }
 
     }
@@ -733,7 +733,7 @@ public class UIMap : MonoBehaviour
 
         foreach(UIMapFilter filter in filters)
         {
-            foreach (MapIconPoint.MapIconType temp in filter.types)
+            foreach (MapIconPoint.MapIconType filterType in filter.types)
             {
                 foreach (MapIconPoint p in iconPoints)
                 {
@@ -742,7 +742,7 @@ public class UIMap : MonoBehaviour
                         continue;
                     }
 
-                    if (p.type == temp)
+                    if (p.type == filterType)
                     {
                         if (filter.isActive)
                         {
