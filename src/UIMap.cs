@@ -373,8 +373,7 @@ public class UIMap : MonoBehaviour
     /// </summary>
     public void UpdatePointsList()
     {
-        MapIconPoint[] temp = FindObjectsOfType<MapIconPoint>();
-        var newPoints = temp.Except(iconPoints);
+        var newPoints = FindObjectsOfType<MapIconPoint>().Except(iconPoints);
         foreach (MapIconPoint p in newPoints)
         {
             iconPoints.Add(p);
