@@ -16,10 +16,10 @@ public class ErrorEventsManager : MonoBehaviour
 	{
 		if(_instance == null)
 		{
-			GameObject s = GameObject.Find("ErrorEventsManager");
-			if(s != null)
+			GameObject go = GameObject.Find("ErrorEventsManager");
+			if(go != null)
 			{
-				_instance = s.GetComponent<ErrorEventsManager> ();
+				_instance = go.GetComponent<ErrorEventsManager> ();
 			}
 		}
 	return _instance;

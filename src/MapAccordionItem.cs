@@ -22,10 +22,10 @@ public class MapAccordionItem : MonoBehaviour
 
     public void ItemClicked()
     {
-        GameObject obj = GameObject.Find("MapAccordion");
-        if(obj != null && obj.GetComponent<MapAccordion>() != null)
+        GameObject accordion = GameObject.Find("MapAccordion");
+        if(accordion != null && accordion.GetComponent<MapAccordion>() != null)
         {
-            obj.GetComponent<MapAccordion>().ShowItem(this);
+            accordion.GetComponent<MapAccordion>().ShowItem(this);
         }
     }
 

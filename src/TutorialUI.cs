@@ -37,9 +37,9 @@ public class TutorialUI : MonoBehaviour
     {
         if (TutorialUI._instance == null)
         {
-            GameObject gameObject = GameObject.Find("Tutorial");
-            if (gameObject != null)
-                TutorialUI._instance = gameObject.GetComponent<TutorialUI>();
+            GameObject go = GameObject.Find("Tutorial");
+            if (go != null)
+                TutorialUI._instance = go.GetComponent<TutorialUI>();
         }
         return TutorialUI._instance;
     }
