@@ -38,7 +38,7 @@ public class GameSettings
 
 	public int GetTutorialState()
 	{
-		return PlayerPrefs.GetInt("TutorialState", 0);
+		return PlayerPrefs.GetInt("TutorialState", (int)TutorialActive.TutorialState.ON);
 	}
 
 	public void SetTutorialState(int state)
