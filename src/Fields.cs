@@ -214,9 +214,9 @@ public class Fields : MonoBehaviour {
 					{
 						if (baleData.baleType == 0)
 						{
-							b = GameObject.Instantiate(Plants.GetInstance().baleObject) as GameObject;
+							b = GameObject.Instantiate(Plants.GetInstance().baleObject);
 						}else {
-							b = GameObject.Instantiate(Plants.GetInstance().grassBaleObject) as GameObject;
+							b = GameObject.Instantiate(Plants.GetInstance().grassBaleObject);
 						}
 						
 						b.transform.position = baleData.getPosition();

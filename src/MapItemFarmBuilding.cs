@@ -16,7 +16,7 @@ public class MapItemFarmBuilding : MapItem
 
 		foreach(BuildingProduct item in iconPoint.farmBuilding.buildingProducts)
 		{
-			RectTransform row = GameObject.Instantiate(productRow) as RectTransform;
+			RectTransform row = GameObject.Instantiate(productRow);
 			row.SetParent(itemsList);
 			row.localScale = Vector3.one;
 			row.localPosition = Vector3.zero;

@@ -84,7 +84,7 @@ public class ToolBaller : Tool {
 						Quaternion rot = bale.transform.rotation;
 						Destroy (bale);
 						baleType = Plants.PlantTypes.GRASS;
-						bale = (GameObject)GameObject.Instantiate (Plants.GetInstance().grassBaleObject, pos, rot);
+						bale = GameObject.Instantiate (Plants.GetInstance().grassBaleObject, pos, rot);
 					}
 				} else {
 					mHayGathered += plant.quantity;
@@ -95,7 +95,7 @@ public class ToolBaller : Tool {
 						Quaternion rot = bale.transform.rotation;
 						Destroy (bale);
 						baleType = plant.GetPlantType();
-						bale = (GameObject)GameObject.Instantiate (Plants.GetInstance().baleObject, pos, rot);
+						bale = GameObject.Instantiate (Plants.GetInstance().baleObject, pos, rot);
 
 					}
 				}
@@ -151,9 +151,9 @@ public class ToolBaller : Tool {
 	private void GenerateBale()
 	{
 		if (baleType == Plants.PlantTypes.GRASS) {
-			bale = (GameObject)GameObject.Instantiate(Plants.GetInstance().grassBaleObject, baleSpawnPosition.position, baleSpawnPosition.rotation);
+			bale = GameObject.Instantiate(Plants.GetInstance().grassBaleObject, baleSpawnPosition.position, baleSpawnPosition.rotation);
 		} else {
-			bale = (GameObject)GameObject.Instantiate(Plants.GetInstance().baleObject, baleSpawnPosition.position, baleSpawnPosition.rotation);
+			bale = GameObject.Instantiate(Plants.GetInstance().baleObject, baleSpawnPosition.position, baleSpawnPosition.rotation);
 		}
 		bale.transform.parent = this.gameObject.transform;
 		bale.GetComponent<Collider>().enabled = false;

@@ -83,7 +83,7 @@ public class VehiclesManager : MonoBehaviour {
 			Debug.LogError("VehiclesManager: no vehicle prefab at " + vd.path);
 			return null;
 		}
-		GameObject go = Instantiate(prefab, position, rotation) as GameObject;
+		GameObject go = Instantiate(prefab, position, rotation);
 		FarmEquipment fe = go.GetComponent<FarmEquipment>();
 		// Set before Spawn: OnStartServer restores fuel and cargo from it.
 		fe.vd = vd;
