@@ -454,9 +454,9 @@ public class GenericTrigger : BuildingTrigger
 
 	public override bool OnSerialize (NetworkWriter writer, bool forceAll)
 	{
-		bool flag = false;
+		bool wroteSyncVars = false;
 		bool result = base.OnSerialize (writer, forceAll);
-		return flag | result;
+		return wroteSyncVars | result;
 	}
 	
 	public override void OnDeserialize (NetworkReader reader, bool initialState)
